@@ -587,7 +587,7 @@ namespace IxbeVik
         /// Any exception, not just a WebException, is reduced to an empty string, so callers cannot
         /// tell a failure from an empty reply. KeyID and CerStep are not sent on this endpoint.
         /// </summary>
-        public static string SucessP12API(string url, string ApplicationNo, string Logs)
+        public string SucessP12API(string url, string ApplicationNo, string Logs)
         {
             string macAddresses = url + "getp12downloadNow";
             AppID NO = new AppID();
@@ -635,7 +635,7 @@ namespace IxbeVik
         /// The request body is written outside the try, so a connection failure while sending
         /// propagates to the caller. Only a failure while reading the response is handled here.
         /// </summary>
-        public static string PfxP12FailedAPI(string url, string ApplicationNo, string Logs)
+        public string PfxP12FailedAPI(string url, string ApplicationNo, string Logs)
         {
             string macAddresses = url + "getp12downloadNowfailed";
             Utility utt = new Utility();

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using Net.Pkcs11Admin;
 using Net.Pkcs11Admin.Configuration;
 using IxbeVik;
-using ExpressStoreLib;
 
 
 namespace IxbeVik

@@ -421,7 +421,7 @@ namespace IxbeVik
             try
             {
                 this.MdiParent = this.MdiParent;
-                ValidToken objvalidToken = new ValidToken();
+                frmChkToken objvalidToken = new frmChkToken();
                 objvalidToken.ShowDialog();
 
                 return objvalidToken.IntVal;

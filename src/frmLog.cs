@@ -16,6 +16,7 @@ using Net.Pkcs11Interop.HighLevelAPI.MechanismParams;
 using System.Threading;
 using System.Threading.Tasks;
 using Net.Pkcs11Interop.LowLevelAPI41;
+using IxbeVik.Models;
 
 namespace IxbeVik
 {
