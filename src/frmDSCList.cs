@@ -193,7 +193,8 @@ namespace IxbeVik
         }
         /// <summary>
         /// First layout after load. Data columns 0 to 11 follow the bound DSCList properties. The
-        /// download image column is added last but displayed first.
+        /// download image column is then inserted at index 0, the layout GridLoad and the click
+        /// handler use.
         /// </summary>
         private void InitializeDataGridViewColumns()
         {
@@ -235,14 +236,14 @@ namespace IxbeVik
                 Image img = IxbeVik.Properties.Resources.DwnPNG;
                 imgDwnColumn.Image = img;
                 imgDwnColumn.ImageLayout = DataGridViewImageCellLayout.Normal;
-                dataGridDSCList.Columns.Add(imgDwnColumn);
+                dataGridDSCList.Columns.Insert(0, imgDwnColumn);
                 imgDwnColumn.DisplayIndex = 0;
                 // The status and challenge code columns are hidden but stay bound, because the
                 // click handler still reads their cell values.
-                dataGridDSCList.Columns[8].Visible = false;
                 dataGridDSCList.Columns[9].Visible = false;
                 dataGridDSCList.Columns[10].Visible = false;
                 dataGridDSCList.Columns[11].Visible = false;
+                dataGridDSCList.Columns[12].Visible = false;
                 dataGridDSCList.AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill;
             }
             else System.Windows.Forms.MessageBox.Show("Dear " + Program.emaiid + ", Record not found.\r\n", "LOGIN INFORMATION", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
@@ -314,13 +315,13 @@ namespace IxbeVik
                     DataGridViewRow row = this.dataGridDSCList.Rows[e.RowIndex];
                     row.Selected = true;
                     // These cell indexes follow the shifted layout from GridLoad: 1 Application
-                    // Id, 3 class, 5 usage, 6 certificate type, 9 and 10 download statuses, 12
+                    // Id, 3 class, 5 usage, 6 certificate type, 9 and 10 download statuses, 11
                     // challenge code.
                     Program.APPNo = row.Cells[1].Value.ToString();
                     Program.certClass = row.Cells[3].Value.ToString();
                     Program.UsageType = row.Cells[5].Value.ToString();
                     Program.CertType = row.Cells[6].Value.ToString();
-                    Program.ChCode = row.Cells[12].Value.ToString();
+                    Program.ChCode = row.Cells[11].Value.ToString();
                     Program.DSCDwnStatus = row.Cells[9].Value.ToString();
                     Program.P12DwnStatus = row.Cells[10].Value.ToString();
                     string Strmsg = "";
