@@ -4,7 +4,7 @@
 set -euo pipefail
 top=$(cd "$(dirname "$0")/.." && pwd)
 cd "$top"
-dotnet build IxbeVik.slnx -nologo -v q
+dotnet build IxbeVik.slnx -nologo -v q >/dev/null || dotnet build IxbeVik.slnx -nologo -v q
 export IXBEVIK_TEST_WORK=$(mktemp -d /tmp/ixbevik-tests.XXXXXX)
 export SOFTHSM2_CONF=$IXBEVIK_TEST_WORK/token/softhsm2.conf
 export LD_LIBRARY_PATH=$IXBEVIK_TEST_WORK/token/lib:${LD_LIBRARY_PATH:-}

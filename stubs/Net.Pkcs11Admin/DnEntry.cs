@@ -22,12 +22,9 @@ namespace Net.Pkcs11Admin
         public string Value { get; }
     }
 
-    /// <summary>Hash used to sign a certificate request (with RSA PKCS#1 v1.5).</summary>
+    /// <summary>Hash used to sign a certificate request (with RSA PKCS#1 v1.5); the program uses SHA256 alone.</summary>
     public enum HashAlgorithm
     {
-        SHA1,
-        SHA256,
-        SHA384,
-        SHA512
+        SHA256
     }
 }

@@ -21,7 +21,7 @@ namespace Net.Pkcs11Admin
         /// </summary>
         public void GenerateCsr(Pkcs11KeyInfo privateKey, Pkcs11KeyInfo publicKey, DnEntry[] dnEntries, HashAlgorithm hashAlgorithm, out string subject, out byte[] csr)
         {
-            BuildCsr(privateKey, publicKey, dnEntries, new DerSet(), hashAlgorithm, out subject, out csr);
+            BuildCsr(privateKey, publicKey, dnEntries, new DerSet(), out subject, out csr);
         }
 
         /// <summary>As GenerateCsr, with an extensionRequest for subjectAltName rfc822Name = email.</summary>
@@ -30,10 +30,10 @@ namespace Net.Pkcs11Admin
             var extensions = new X509ExtensionsGenerator();
             extensions.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(new GeneralName(GeneralName.Rfc822Name, email)));
             var extensionRequest = new AttributePkcs(PkcsObjectIdentifiers.Pkcs9AtExtensionRequest, new DerSet(extensions.Generate()));
-            BuildCsr(privateKey, publicKey, dnEntries, new DerSet(extensionRequest), hashAlgorithm, out subject, out csr);
+            BuildCsr(privateKey, publicKey, dnEntries, new DerSet(extensionRequest), out subject, out csr);
         }
 
-        private void BuildCsr(Pkcs11KeyInfo privateKey, Pkcs11KeyInfo publicKey, DnEntry[] dnEntries, Asn1Set attributes, HashAlgorithm hashAlgorithm, out string subject, out byte[] csr)
+        private void BuildCsr(Pkcs11KeyInfo privateKey, Pkcs11KeyInfo publicKey, DnEntry[] dnEntries, Asn1Set attributes, out string subject, out byte[] csr)
         {
             if (privateKey == null)
             {
@@ -50,34 +50,10 @@ namespace Net.Pkcs11Admin
             X509Name name = BuildName(dnEntries);
             var requestInfo = new CertificationRequestInfo(name, keyInfo, attributes);
 
-            CKM mechanism;
-            DerObjectIdentifier signatureOid;
-            switch (hashAlgorithm)
-            {
-                case HashAlgorithm.SHA1:
-                    mechanism = CKM.CKM_SHA1_RSA_PKCS;
-                    signatureOid = PkcsObjectIdentifiers.Sha1WithRsaEncryption;
-                    break;
-                case HashAlgorithm.SHA256:
-                    mechanism = CKM.CKM_SHA256_RSA_PKCS;
-                    signatureOid = PkcsObjectIdentifiers.Sha256WithRsaEncryption;
-                    break;
-                case HashAlgorithm.SHA384:
-                    mechanism = CKM.CKM_SHA384_RSA_PKCS;
-                    signatureOid = PkcsObjectIdentifiers.Sha384WithRsaEncryption;
-                    break;
-                case HashAlgorithm.SHA512:
-                    mechanism = CKM.CKM_SHA512_RSA_PKCS;
-                    signatureOid = PkcsObjectIdentifiers.Sha512WithRsaEncryption;
-                    break;
-                default:
-                    throw new ArgumentOutOfRangeException(nameof(hashAlgorithm));
-            }
-
-            IMechanism signMechanism = Pkcs11Admin.Instance.Factories.MechanismFactory.Create(mechanism);
+            IMechanism signMechanism = Pkcs11Admin.Instance.Factories.MechanismFactory.Create(CKM.CKM_SHA256_RSA_PKCS);
             byte[] signature = Session.Sign(signMechanism, privateHandle, requestInfo.GetDerEncoded());
 
-            var request = new CertificationRequest(requestInfo, new AlgorithmIdentifier(signatureOid, DerNull.Instance), new DerBitString(signature));
+            var request = new CertificationRequest(requestInfo, new AlgorithmIdentifier(PkcsObjectIdentifiers.Sha256WithRsaEncryption, DerNull.Instance), new DerBitString(signature));
             subject = name.ToString();
             csr = request.GetDerEncoded();
         }
