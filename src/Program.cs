@@ -35,7 +35,7 @@ namespace IxbeVik
                 // success endpoint.
                 if(!Callp12API())
                 {
-                    this.outputstring += " 7.0 Encryption Certificate downloaded successfully in your local system";
+                    this.outputstring += " 7.0 Encryption Certificate not downloaded in your local system";
                     RespCode = 6;
                     String k = this.PfxP12FailedAPI(this.RestURL, ApplicationNo, outputstring);
                     this.Downloaded = true;

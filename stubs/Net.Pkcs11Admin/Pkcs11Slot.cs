@@ -109,9 +109,20 @@ namespace Net.Pkcs11Admin
             Session.Logout();
         }
 
-        /// <summary>Creates an object on the token from the attributes.</summary>
+        /// <summary>
+        /// Creates an object on the token from the attributes. A key that comes with an empty
+        /// CKA_ID gets the SHA-1 of its modulus, as token drivers assign it, so the private and
+        /// public key of one pair share it.
+        /// </summary>
         public void CreateObject(List<IObjectAttribute> attributes)
         {
+            int id = attributes.FindIndex(a => a.Type == (ulong)CKA.CKA_ID);
+            IObjectAttribute modulus = attributes.Find(a => a.Type == (ulong)CKA.CKA_MODULUS);
+            if (id >= 0 && modulus != null && (attributes[id].GetValueAsByteArray() ?? new byte[0]).Length == 0)
+            {
+                using (var sha1 = System.Security.Cryptography.SHA1.Create())
+                    attributes[id] = Pkcs11Admin.Instance.Factories.ObjectAttributeFactory.Create(CKA.CKA_ID, sha1.ComputeHash(modulus.GetValueAsByteArray()));
+            }
             Session.CreateObject(attributes);
         }
 

@@ -140,6 +140,7 @@ namespace IxbeVik.Tests
         public Func<string, string> Answer = text => "OK";
         private readonly Dictionary<Type, Action<Form>> handlers = new Dictionary<Type, Action<Form>>();
         private readonly HashSet<Form> handled = new HashSet<Form>();
+        private readonly HashSet<Form> seen = new HashSet<Form>();
 
         public static void Run(Action<Ui> body)
         {
@@ -147,6 +148,11 @@ namespace IxbeVik.Tests
             Thread thread = new Thread(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                // Mono's context posts awaits through one static control made on the first UI
+                // thread of the process: it is moved to this thread.
+                Control poster = new Control();
+                poster.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, poster);
                 Ui ui = new Ui();
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer() { Interval = 100 };
                 timer.Tick += (s, e) => ui.Drive();
@@ -160,7 +166,8 @@ namespace IxbeVik.Tests
                     error = ex;
                 }
                 timer.Stop();
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                // Mono fails the whole run when a window with an owner is finalized late.
+                foreach (Form form in Application.OpenForms.Cast<Form>().Concat(ui.seen).ToList())
                     form.Dispose();
             });
             thread.SetApartmentState(ApartmentState.STA);
@@ -197,6 +204,7 @@ namespace IxbeVik.Tests
             handled.RemoveWhere(f => f.IsDisposed || !f.Visible);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
+                seen.Add(form);
                 if (!form.Visible || handled.Contains(form))
                     continue;
                 if (form.GetType().Name == "MessageBoxForm")
