@@ -17,38 +17,15 @@ namespace IxbeVik.Tests
     [Collection("stage")]
     public class DocumentSignerTests
     {
-        private static string NewFolder()
-        {
-            return Directory.CreateDirectory(Path.Combine(Stage.Work, "doc-" + Guid.NewGuid().ToString("N"))).FullName;
-        }
-
-        private static frmDSCList ClickFirstRow()
-        {
-            frmDSCList list = new frmDSCList();
-            list.Show();
-            Priv.Call(list, "dataGridDSCList_CellClick", list, new DataGridViewCellEventArgs(0, 0));
-            return list;
-        }
-
-        private static void Submit(Form f, string folder, string pwd, string confirm)
-        {
-            Priv.Type(f, "txtPFXPath", folder);
-            Priv.Type(f, "txtNewPFX", pwd);
-            Priv.Type(f, "txtConfirmPFX", confirm);
-            Priv.Click(f, "BtnOtp");
-        }
-
         [Fact]
         public void Class2Row_FromTheList_SavesASigningPfxThatOpensWithThePassword()
         {
             Stage.StartService();
-            Program.UserType = "S";
-            Program.dtoDSCRow = Stage.Login("2004", "DOC2004");
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             Ui.Run(ui =>
             {
-                ui.On<frmDocPfx>(f => Submit(f, folder, "Doc@2004", "Doc@2004"));
-                ClickFirstRow();
+                ui.On<frmDocPfx>(f => Stage.SubmitPassword(f, folder, "Doc@2004", "Doc@2004"));
+                Stage.ClickRow(ui, "2004", "DOC2004");
                 Assert.Contains(ui.Messages, m => m.Contains("downloaded successfully"));
             });
             byte[] pfx = File.ReadAllBytes(Path.Combine(folder, "XTCert2004.pfx"));
@@ -63,15 +40,15 @@ namespace IxbeVik.Tests
         {
             Program.APPNo = "2004";
             Program.ChCode = "DOC2004";
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             int reports = Stage.Reports().Count;
             Ui.Run(ui =>
             {
                 frmDocPfx form = new frmDocPfx();
                 form.Show();
-                Submit(form, "", "Doc@2004", "Doc@2004");
-                Submit(form, folder, "", "");
-                Submit(form, folder, "Doc@2004", "Doc@2005");
+                Stage.SubmitPassword(form, "", "Doc@2004", "Doc@2004");
+                Stage.SubmitPassword(form, folder, "", "");
+                Stage.SubmitPassword(form, folder, "Doc@2004", "Doc@2005");
                 Assert.Equal(3, ui.Messages.Count);
                 Assert.Contains("Please select download location in your local System.", ui.Messages[0]);
                 Assert.Contains("Please Set Password.", ui.Messages[1]);
@@ -85,15 +62,13 @@ namespace IxbeVik.Tests
         public void OtherClassRow_FromTheList_SavesTheCertificateIssuedForTheCsr()
         {
             Stage.StartService();
-            Program.UserType = "S";
-            Program.dtoDSCRow = Stage.Login("2005", "DOC2005");
             IAsymmetricCipherKeyPairGenerator generator = GeneratorUtilities.GetKeyPairGenerator("RSA");
             generator.Init(new KeyGenerationParameters(new SecureRandom(), 2048));
             AsymmetricCipherKeyPair keys = generator.GenerateKeyPair();
             Pkcs10CertificationRequest csr = new Pkcs10CertificationRequest("SHA256WITHRSA", new X509Name("CN=Nisha Patel"), keys.Public, null, keys.Private);
-            string csrFile = Path.Combine(NewFolder(), "2005.csr");
+            string csrFile = Path.Combine(Stage.NewFolder(), "2005.csr");
             File.WriteAllBytes(csrFile, csr.GetEncoded());
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             frmDSCList list = null;
             Ui.Run(ui =>
             {
@@ -104,7 +79,7 @@ namespace IxbeVik.Tests
                     Priv.Type(f, "txtCERPath", folder);
                     Priv.Click(f, "BtnOtp");
                 });
-                list = ClickFirstRow();
+                list = Stage.ClickRow(ui, "2005", "DOC2005");
                 Assert.Contains(ui.Messages, m => m.Contains("DOCUMENT SIGNER CERTIFICATE downloaded successfully."));
             });
             Org.BouncyCastle.X509.X509Certificate issued = new X509CertificateParser().ReadCertificate(File.ReadAllBytes(Directory.GetFiles(folder, "*.cer").Single()));
@@ -120,9 +95,9 @@ namespace IxbeVik.Tests
             Stage.StartService();
             Program.APPNo = "2005";
             Program.ChCode = "DOC2005";
-            string notCsr = Path.Combine(NewFolder(), "notes.csr");
+            string notCsr = Path.Combine(Stage.NewFolder(), "notes.csr");
             File.WriteAllText(notCsr, "not a certificate request");
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             frmDocCER form = null;
             Ui.Run(ui =>
             {

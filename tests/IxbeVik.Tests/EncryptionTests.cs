@@ -14,39 +14,17 @@ namespace IxbeVik.Tests
     [Collection("stage")]
     public class EncryptionTests
     {
-        private static string NewFolder()
-        {
-            return Directory.CreateDirectory(Path.Combine(Stage.Work, "enc-" + Guid.NewGuid().ToString("N"))).FullName;
-        }
-
-        private static void SetPassword(frmP12Pwd f, string folder, string pwd, string confirm)
-        {
-            Priv.Type(f, "txtPFXPath", folder);
-            Priv.Type(f, "txtNewPFX", pwd);
-            Priv.Type(f, "txtConfirmPFX", confirm);
-            Priv.Click(f, "BtnOtp");
-        }
-
-        private static void ClickEncryptionRow(Ui ui, string answer)
-        {
-            ui.Answer = t => t.Contains("USB token?") ? answer : "OK";
-            frmDSCList list = new frmDSCList();
-            list.Show();
-            Priv.Call(list, "dataGridDSCList_CellClick", list, new DataGridViewCellEventArgs(0, 0));
-        }
-
         [Fact]
         public void EncryptionRow_FromTheListAnsweringYes_ImportsChainAndEncryptionKeysIntoTheToken()
         {
             Stage.StartService();
             Stage.FreshToken();
-            Program.UserType = "S";
-            Program.dtoDSCRow = Stage.Login("2002", "ENC2002");
             Ui.Run(ui =>
             {
                 ui.On<frmChkToken>(f => Priv.Click(f, "BtnSubmit"));
-                ui.On<frmP12Pwd>(f => SetPassword(f, "", "Enc@2002", "Enc@2002"));
-                ClickEncryptionRow(ui, "Yes");
+                ui.On<frmP12Pwd>(f => Stage.SubmitPassword(f, "", "Enc@2002", "Enc@2002"));
+                ui.Answer = t => t.Contains("USB token?") ? "Yes" : "OK";
+                Stage.ClickRow(ui, "2002", "ENC2002");
                 Assert.Contains(ui.Messages, m => m.Contains("Encryption Certificate downloaded successfully and imported to the token"));
             });
             Assert.Equal("1", Stage.Row("2002", "ENC2002").p12_download_status);
@@ -67,7 +45,7 @@ namespace IxbeVik.Tests
             Stage.SelectRow("2002", "ENC2002", "Encryption", "0", "M");
             Ui.Run(ui =>
             {
-                ui.On<frmP12Pwd>(f => SetPassword(f, "", "Enc@2002", "Enc@2002"));
+                ui.On<frmP12Pwd>(f => Stage.SubmitPassword(f, "", "Enc@2002", "Enc@2002"));
                 new Mainfrm().ShowDialog();
                 Assert.Contains(ui.Messages, m => m.Contains("Encryption Certificate downloaded successfully and imported to the token"));
             });
@@ -82,13 +60,12 @@ namespace IxbeVik.Tests
         public void EncryptionRow_FromTheListAnsweringNo_SavesAPfxThatOpensWithThePassword()
         {
             Stage.StartService();
-            Program.UserType = "S";
-            Program.dtoDSCRow = Stage.Login("2002", "ENC2002");
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             Ui.Run(ui =>
             {
-                ui.On<frmP12Pwd>(f => SetPassword(f, folder, "Enc@2002", "Enc@2002"));
-                ClickEncryptionRow(ui, "No");
+                ui.On<frmP12Pwd>(f => Stage.SubmitPassword(f, folder, "Enc@2002", "Enc@2002"));
+                ui.Answer = t => t.Contains("USB token?") ? "No" : "OK";
+                Stage.ClickRow(ui, "2002", "ENC2002");
             });
             string pfx = Directory.GetFiles(folder).Single();
             Assert.EndsWith(".pfx", pfx);
@@ -103,16 +80,16 @@ namespace IxbeVik.Tests
         {
             Stage.StartService();
             Stage.SelectRow("2002", "ENC2002", "Encryption", "0", "A");
-            string folder = NewFolder();
+            string folder = Stage.NewFolder();
             Mainfrm main = null;
             Ui.Run(ui =>
             {
                 ui.On<frmP12Pwd>(f =>
                 {
-                    SetPassword(f, "", "Enc@2002", "Enc@2002");
-                    SetPassword(f, folder, "", "Enc@2002");
-                    SetPassword(f, folder, "Enc@2002", "");
-                    SetPassword(f, folder, "Enc@2002", "Enc@2003");
+                    Stage.SubmitPassword(f, "", "Enc@2002", "Enc@2002");
+                    Stage.SubmitPassword(f, folder, "", "Enc@2002");
+                    Stage.SubmitPassword(f, folder, "Enc@2002", "");
+                    Stage.SubmitPassword(f, folder, "Enc@2002", "Enc@2003");
                     Priv.Click(f, "BtnClose");
                 });
                 main = new Mainfrm();
@@ -143,7 +120,7 @@ namespace IxbeVik.Tests
                 Assert.Contains(ui.Messages, m => m.Contains("PFX password not set."));
 
                 Program.P12InSys = true;
-                ui.On<frmP12Pwd>(f => SetPassword(f, Path.Combine(Stage.Work, "no-such-folder"), "Enc@2002", "Enc@2002"));
+                ui.On<frmP12Pwd>(f => Stage.SubmitPassword(f, Path.Combine(Stage.Work, "no-such-folder"), "Enc@2002", "Enc@2002"));
                 Assert.True((bool)Priv.Call(main, "PFXCertpwd"));
                 Assert.False((bool)Priv.Call(main, "Callp12API"));
                 Assert.Contains("09.2 Encryption certificate not received.", Priv.Get<string>(main, "outputstring"));

@@ -146,7 +146,6 @@ namespace IxbeVik.Tests
         public void ValidityYear_FromTheListIcon_IsChosenSavedAndLogged()
         {
             Stage.StartService();
-            Program.UserType = "S";
             int from = Stage.LogLines().Length;
             int chooser = 0;
             Ui.Run(ui =>
@@ -154,9 +153,9 @@ namespace IxbeVik.Tests
                 ui.On<frmCertType>(f => { chooser++; Priv.Get<ComboBox>(f, "cmbYear").SelectedIndex = 1; Priv.Click(f, "BtnOk"); });
                 ui.On<frmDocPfx>(f => f.Close());
                 ui.On<frmDocCER>(f => f.Close());
-                ClickIcon("2004", "DOC2004");
+                Stage.ClickRow(ui, "2004", "DOC2004");
                 Assert.Equal(0, chooser);
-                ClickIcon("2005", "DOC2005");
+                Stage.ClickRow(ui, "2005", "DOC2005");
                 Assert.Equal(1, chooser);
                 Assert.Empty(ui.Messages);
             });
@@ -218,14 +217,6 @@ namespace IxbeVik.Tests
             ui.Until(() => Application.OpenForms.OfType<DscMaster>().Any());
             frmDSCList list = Priv.Get<frmDSCList>(Application.OpenForms.OfType<DscMaster>().Single(), "objDSCList");
             return Priv.Get<DataGridView>(list, "dataGridDSCList").Rows.Cast<DataGridViewRow>().ToArray();
-        }
-
-        private static void ClickIcon(string id, string challenge)
-        {
-            Program.dtoDSCRow = Stage.Login(id, challenge);
-            frmDSCList list = new frmDSCList();
-            list.Show();
-            Priv.Call(list, "dataGridDSCList_CellClick", list, new DataGridViewCellEventArgs(0, 0));
         }
     }
 }

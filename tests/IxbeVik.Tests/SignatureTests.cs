@@ -20,22 +20,12 @@ namespace IxbeVik.Tests
         {
             Stage.StartService();
             Stage.FreshToken();
-            Program.UserType = "S";
-            Program.dtoDSCRow = Stage.Login("2001", "SIG2001");
             Ui.Run(ui =>
             {
-                // The program never disposes its dialogs; under mono a finalized one that has an
-                // owner throws on the finalizer thread, so the test disposes them.
-                List<Form> dialogs = new List<Form>();
-                ui.On<frmCertType>(f => { dialogs.Add(f); f.Close(); });
-                ui.On<frmChkToken>(f => { dialogs.Add(f); Priv.Click(f, "BtnSubmit"); });
-                frmDSCList list = new frmDSCList();
-                list.Show();
-                Priv.Call(list, "dataGridDSCList_CellClick", list, new DataGridViewCellEventArgs(0, 0));
-                DataGridView grid = Priv.Get<DataGridView>(list, "dataGridDSCList");
-                Assert.Null(grid.DataSource);
-                dialogs.Add(Priv.Get<Mainfrm>(list, "mndfrm"));
-                dialogs.ForEach(d => d.Dispose());
+                ui.On<frmCertType>(f => f.Close());
+                ui.On<frmChkToken>(f => Priv.Click(f, "BtnSubmit"));
+                frmDSCList list = Stage.ClickRow(ui, "2001", "SIG2001");
+                Assert.Null(Priv.Get<DataGridView>(list, "dataGridDSCList").DataSource);
             });
             Assert.Equal("1", Stage.Row("2001", "SIG2001").dsc_download_status);
             Pkcs11Slot slot = Pkcs11Admin.Instance.Library.Slots.First();

@@ -93,6 +93,37 @@ namespace IxbeVik.Tests
             return new JavaScriptSerializer().Deserialize<dtoDSCList>(frmDSCList.POST(RestURL + "/Dscbulk/getSubscriberPendingDSC", json));
         }
 
+        public static string NewFolder()
+        {
+            return Directory.CreateDirectory(Path.Combine(Work, Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        /// <summary>
+        /// The subscriber's list as the login leaves it, with the first row's download icon
+        /// clicked. The list's download window is disposed with the test's windows.
+        /// </summary>
+        public static frmDSCList ClickRow(Ui ui, string applicationId, string challengeCode)
+        {
+            Program.UserType = "S";
+            Program.dtoDSCRow = Login(applicationId, challengeCode);
+            frmDSCList list = new frmDSCList();
+            list.Show();
+            ui.Seen.Add(Priv.Get<Mainfrm>(list, "mndfrm"));
+            Priv.Call(list, "dataGridDSCList_CellClick", list, new DataGridViewCellEventArgs(0, 0));
+            return list;
+        }
+
+        /// <summary>
+        /// Fills the folder and the password boxes that frmDocPfx and frmP12Pwd share, and submits.
+        /// </summary>
+        public static void SubmitPassword(Form form, string folder, string password, string confirm)
+        {
+            Priv.Type(form, "txtPFXPath", folder);
+            Priv.Type(form, "txtNewPFX", password);
+            Priv.Type(form, "txtConfirmPFX", confirm);
+            Priv.Click(form, "BtnOtp");
+        }
+
         public static string[] LogLines()
         {
             return File.Exists(Utility.LogFile) ? File.ReadAllLines(Utility.LogFile) : new string[0];
@@ -140,7 +171,7 @@ namespace IxbeVik.Tests
         public Func<string, string> Answer = text => "OK";
         private readonly Dictionary<Type, Action<Form>> handlers = new Dictionary<Type, Action<Form>>();
         private readonly HashSet<Form> handled = new HashSet<Form>();
-        private readonly HashSet<Form> seen = new HashSet<Form>();
+        public readonly HashSet<Form> Seen = new HashSet<Form>();
 
         public static void Run(Action<Ui> body)
         {
@@ -167,7 +198,7 @@ namespace IxbeVik.Tests
                 }
                 timer.Stop();
                 // Mono fails the whole run when a window with an owner is finalized late.
-                foreach (Form form in Application.OpenForms.Cast<Form>().Concat(ui.seen).ToList())
+                foreach (Form form in Application.OpenForms.Cast<Form>().Concat(ui.Seen).ToList())
                     form.Dispose();
             });
             thread.SetApartmentState(ApartmentState.STA);
@@ -204,7 +235,7 @@ namespace IxbeVik.Tests
             handled.RemoveWhere(f => f.IsDisposed || !f.Visible);
             foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
             {
-                seen.Add(form);
+                Seen.Add(form);
                 if (!form.Visible || handled.Contains(form))
                     continue;
                 if (form.GetType().Name == "MessageBoxForm")
