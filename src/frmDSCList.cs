@@ -23,7 +23,7 @@ namespace IxbeVik
     {
         private System.Windows.Forms.DataGridView dataGridDSCList;
         private System.Windows.Forms.Label LblTitle;
-        private frmProgress objfrmShowProgress = new frmProgress();
+        private frmProgress objfrmShowProgress;
         private string RestURL = ConfigurationManager.AppSettings["RestURL"] + "/Dscbulk/";
         private string APIListURL = string.Empty;
         private Utility ut = new Utility();
@@ -149,7 +149,7 @@ namespace IxbeVik
                 if (!string.IsNullOrEmpty(ObjYear.years)) blnRet = true;
                 else
                 {
-                    ut.LogError("2.0 Release Year API Years is -" + ObjYear.years.ToString());
+                    ut.LogError("2.0 Release Year API Years is -" + ObjYear.years);
                     blnRet = false;
                 }
             }
@@ -424,6 +424,7 @@ namespace IxbeVik
                 this.MdiParent = this.MdiParent;
                 frmChkToken objvalidToken = new frmChkToken();
                 objvalidToken.ShowDialog();
+                objvalidToken.Dispose();
 
                 return objvalidToken.IntVal;
             }
@@ -452,13 +453,16 @@ namespace IxbeVik
                         this.MdiParent = this.MdiParent;
                         IxbeVik.frmCertType FrmCT = new frmCertType();
                         FrmCT.ShowDialog();
+                        FrmCT.Dispose();
                     }
                     else Program.CertYear = Program.years[0];
                     blnRet = true;
                 }
                 else
                 {
-                    ut.LogError("3.0 Year API Status : " + ObjYear.years.ToString());
+                    ut.LogError("3.0 Year API Status : " + ObjYear.years);
+                    // The update must not send the year of an earlier row.
+                    Program.CertYear = "";
                     blnRet = false;
                 }
                 // Cleared so a later selection never sees this row's year list.
@@ -466,12 +470,17 @@ namespace IxbeVik
                 // The update runs even when no years came back. Its failure always forces false.
                 if (!UpdateRealeseYearAPI())
                 {
-                    ut.LogError("3.1 Update Release Year API - Fail : " + ObjYear.years.ToString());
+                    ut.LogError("3.1 Update Release Year API - Fail : " + ObjYear.years);
                     blnRet = false;
                 }
                 ut.LogError("3.1 Update Release Year " + Program.CertYear.ToString());
             }
-            catch { blnRet = false; }
+            catch
+            {
+                // A failed year request must not leave its progress form open.
+                CloseProgress();
+                blnRet = false;
+            }
             return blnRet;
         }
         private void InitializeDataGridView()

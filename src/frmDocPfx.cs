@@ -18,7 +18,7 @@ namespace IxbeVik
         private static string ChallengeCode = "";
         public static string UserName = "";
         public string strVal;
-        private frmProgress objfrmShowProgress = new frmProgress();
+        private frmProgress objfrmShowProgress;
         private string outputstring = "\r\n";
         private ParamIssuance IssunceParams = new ParamIssuance();
         private ParamResponse ServerParams = new ParamResponse();
@@ -428,7 +428,14 @@ namespace IxbeVik
                 outputstring = outputstring + "Dear " + UserName + ",\r\nDocument Signer Certificate Failed to download - " + ex.Message + ".\r\n";
                 ut.LogError("Dear " + UserName + ",\r\nDocument Signer Certificate Failed to download");
                 ut.LogError("");
-                string done = DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
+                // A request that threw may have left its progress dialog open.
+                CloseProgress();
+                // The report goes to the same service, so it may fail too.
+                try
+                {
+                    string done = DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
+                }
+                catch { }
                 MessageBox.Show("Dear " + UserName + ",\r\nDOCUMENT SIGNER CERTIFICATE Failed to download. "
                 + "\r\nPlease check details and try again...", " DOWNLOAD INFORMATION ", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
@@ -455,15 +462,17 @@ namespace IxbeVik
 
         private void CloseProgress()
         {
-            // The short delay gives the progress thread time to create the dialog's handle, since
-            // Invoke needs one; if it is not ready, the exception is swallowed and the dialog may
-            // stay open.
-            Thread.Sleep(50);
             try
             {
+                // Invoke needs the dialog's handle, so this waits until the progress thread has
+                // made it. The field is cleared once the dialog is closed, and a later call finds
+                // nothing to close.
+                while (!objfrmShowProgress.IsHandleCreated)
+                    Thread.Sleep(50);
                 // Close has to be sent to the thread that owns the dialog, so it goes through
                 // Invoke and not a direct call.
                 objfrmShowProgress.Invoke(new System.Action(objfrmShowProgress.Close));
+                objfrmShowProgress = null;
             }
             catch { }
         }

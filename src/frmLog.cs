@@ -24,7 +24,7 @@ namespace IxbeVik
 	{
 		//====================Class Variable=========================
 
-		frmProgress objfrmShowProgress = new frmProgress();
+		frmProgress objfrmShowProgress;
 		/// <summary>
 		/// WebURL is only used in log text. All endpoints are built from RestURL, which adds
 		/// "/Dscbulk" to the same setting.
@@ -185,6 +185,8 @@ namespace IxbeVik
 		private bool CallLoginUserAPI(string Emailid, string Password)
 		{
 			APILoginURL = RestURL + "/bulkloginCheck";
+			// The click handler shows objLog's message, so none from an earlier attempt may stay.
+			objLog = null;
 			RALogin data = new RALogin()
 			{
 				Ra_Email = Emailid,
@@ -204,10 +206,16 @@ namespace IxbeVik
 
 			JavaScriptSerializer js1 = new JavaScriptSerializer() { MaxJsonLength = Int32.MaxValue };
 			// objLog is a field because the click handler reads its message after the background
-			// call returns.
-			objLog = js1.Deserialize<RALoginVal>(response);
+			// call returns. A reply that is not JSON leaves it null.
+			try
+			{
+				objLog = js1.Deserialize<RALoginVal>(response);
+			}
+			catch (Exception)
+			{
+			}
 
-			if (objLog == null)
+			if (objLog == null || objLog.status == null)
 			{
 				ut.LogError("1.1 Failed to deserialize login API response.");
 				return false;
@@ -235,6 +243,8 @@ namespace IxbeVik
 		private bool CallLoginSubAPI(string application_id, string challange_code)
 		{
 			APILoginURL = RestURL + "/getSubscriberPendingDSC";
+			// As in CallLoginUserAPI, no reply from an earlier attempt may stay.
+			dtoDSCList = null;
 
 			try
 			{
@@ -472,7 +482,7 @@ namespace IxbeVik
 					") authentication : Fail. Time: " +
 					DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss"));
 
-				if (dtoDSCList.message != null)
+				if (dtoDSCList != null && dtoDSCList.message != null)
 					MessageBox.Show(
 						dtoDSCList.message + "\r\n",
 						"LOGIN INFORMATION",

@@ -36,26 +36,39 @@ namespace IxbeVik.Tests
         }
 
         [Fact]
-        public void PfxDialog_MissingFolderOrBadPassword_IsRefusedAndDownloadsNothing()
+        public void PfxDialog_MissingFolderBadPasswordOrNoService_DownloadsNothing()
         {
             Program.APPNo = "2004";
             Program.ChCode = "DOC2004";
             string folder = Stage.NewFolder();
             int reports = Stage.Reports().Count;
-            Ui.Run(ui =>
+            try
             {
-                frmDocPfx form = new frmDocPfx();
-                form.Show();
-                Stage.SubmitPassword(form, "", "Doc@2004", "Doc@2004");
-                Stage.SubmitPassword(form, folder, "", "");
-                Stage.SubmitPassword(form, folder, "Doc@2004", "Doc@2005");
-                Assert.Equal(3, ui.Messages.Count);
-                Assert.Contains("Please select download location in your local System.", ui.Messages[0]);
-                Assert.Contains("Please Set Password.", ui.Messages[1]);
-                Assert.Contains("Confirm Password not match.", ui.Messages[2]);
-            });
+                Ui.Run(ui =>
+                {
+                    frmDocPfx form = new frmDocPfx();
+                    form.Show();
+                    Stage.SubmitPassword(form, "", "Doc@2004", "Doc@2004");
+                    Stage.SubmitPassword(form, folder, "", "");
+                    Stage.SubmitPassword(form, folder, "Doc@2004", "Doc@2005");
+                    Assert.Equal(3, ui.Messages.Count);
+                    Assert.Contains("Please select download location in your local System.", ui.Messages[0]);
+                    Assert.Contains("Please Set Password.", ui.Messages[1]);
+                    Assert.Contains("Confirm Password not match.", ui.Messages[2]);
+                    Assert.Equal(reports, Stage.Reports().Count);
+
+                    // The service goes away: the failure is shown and its progress window closed.
+                    Stage.StopService();
+                    Stage.SubmitPassword(form, folder, "Doc@2004", "Doc@2004");
+                    Assert.Contains("DOCUMENT SIGNER CERTIFICATE Failed to download.", ui.Messages.Last());
+                    ui.Until(() => !Application.OpenForms.OfType<frmProgress>().Any());
+                });
+            }
+            finally
+            {
+                Stage.StartService();
+            }
             Assert.Empty(Directory.GetFiles(folder));
-            Assert.Equal(reports, Stage.Reports().Count);
         }
 
         [Fact]

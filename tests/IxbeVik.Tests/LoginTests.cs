@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using IxbeVik;
 using Xunit;
@@ -166,7 +167,7 @@ namespace IxbeVik.Tests
         }
 
         [Fact]
-        public void ServiceCalls_RejectedVersionOrNoReply_ReturnFalseAndLog()
+        public void ServiceCalls_RejectedVersionNoReplyOrNoLoginAnswer_ReturnFalseAndLog()
         {
             int from = Stage.LogLines().Length;
             Ui.Run(ui =>
@@ -185,11 +186,20 @@ namespace IxbeVik.Tests
                     Stage.StartService();
                 }
                 Assert.Equal(new[] { NoConnection, NoConnection }, ui.Messages);
+
+                // Replies that are not a login answer are a failed login, not a crash.
+                foreach (string body in new[] { "Service busy", "{\"message\":\"later\"}" })
+                    using (HttpListener odd = Stage.Replying(body))
+                    {
+                        Priv.Set(login, "RestURL", odd.Prefixes.Single() + "Dscbulk");
+                        Assert.False((bool)Priv.Call(login, "CallLoginUserAPI", "officer@ca.local", "Officer@123"));
+                    }
             });
             string log = string.Join("\n", Stage.LogLines().Skip(from));
             Assert.Contains("1.0 Not valid version [API] : False  message :Please install version 1.0.0", log);
             Assert.Contains("1.1 Empty response from PendingDSC API.", log);
             Assert.Contains("1.1 Empty response from login Check API.", log);
+            Assert.Contains("1.1 Failed to deserialize login API response.", log);
         }
 
         /// <summary>

@@ -4,7 +4,10 @@ using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Web.Script.Serialization;
 using System.Windows.Forms;
@@ -91,6 +94,40 @@ namespace IxbeVik.Tests
         {
             string json = new JavaScriptSerializer().Serialize(new frmLog.SubLogin() { application_id = applicationId, challange_code = challengeCode });
             return new JavaScriptSerializer().Deserialize<dtoDSCList>(frmDSCList.POST(RestURL + "/Dscbulk/getSubscriberPendingDSC", json));
+        }
+
+        /// <summary>
+        /// A service on a free loopback port that answers every request with this body; its
+        /// address is the listener's only prefix.
+        /// </summary>
+        public static HttpListener Replying(string body)
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext call;
+                    try
+                    {
+                        call = listener.GetContext();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+                    byte[] reply = Encoding.UTF8.GetBytes(body);
+                    call.Response.OutputStream.Write(reply, 0, reply.Length);
+                    call.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
         }
 
         public static string NewFolder()
