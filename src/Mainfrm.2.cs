@@ -41,6 +41,7 @@ namespace IxbeVik
                 FileStream fileStream = new FileStream(DevicePath + PfxCertFileName, FileMode.Open, FileAccess.Read);
                 MemoryStream memoryStream = new MemoryStream();
                 fileStream.CopyTo(memoryStream);
+                fileStream.Close();
                 this.CERfilecontent = memoryStream.ToArray();
                 if (this.CERfilecontent == null)
                     throw new Exception("CER file content not found.");
@@ -55,8 +56,9 @@ namespace IxbeVik
                 }
                 catch (Exception ex)
                 {
-                    this.outputstring = "Failed to parse the pfx certificate file! Message:";
+                    this.outputstring += "Failed to parse the pfx certificate file! Message:";
                     this.outputstring += ex.Message + ".\r\n";
+                    return isSuccess;
                 }
 
                 // The final ID digit is "1" when the private key reports a key exchange algorithm,
@@ -88,8 +90,8 @@ namespace IxbeVik
 
                 IObjectAttributeFactory objFactory = Pkcs11Admin.Instance.Factories.ObjectAttributeFactory;
 
-                // The value 1 is passed as a ulong to CKA_SIGN, CKA_DECRYPT, CKA_VERIFY and
-                // CKA_ENCRYPT.
+                // The value 1 is passed as the boolean true to CKA_SIGN, CKA_DECRYPT, CKA_VERIFY
+                // and CKA_ENCRYPT.
                 byte P12UsageVAL = 1;
                 // In PKCS#11, key type 0 is CKK_RSA.
                 uint P12PublicKeyTypeVAL = 0;
@@ -147,11 +149,11 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_SIGN)
                     {
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_SIGN, (ulong)P12UsageVAL), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_SIGN, Convert.ToBoolean(P12UsageVAL)), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_DECRYPT)
                     {
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_DECRYPT, (ulong)P12UsageVAL), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_DECRYPT, Convert.ToBoolean(P12UsageVAL)), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_MODULUS)
                     {
@@ -244,11 +246,11 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_VERIFY)
                     {
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_VERIFY, (ulong)P12UsageVAL), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_VERIFY, Convert.ToBoolean(P12UsageVAL)), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_ENCRYPT)
                     {
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_ENCRYPT, (ulong)P12UsageVAL), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_ENCRYPT, Convert.ToBoolean(P12UsageVAL)), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_MODULUS)
                     {
@@ -343,8 +345,9 @@ namespace IxbeVik
                 }
                 catch (Exception ex)
                 {
-                    this.outputstring = "Failed to parse the pfx certificate file! Message:";
+                    this.outputstring += "Failed to parse the pfx certificate file! Message:";
                     this.outputstring += ex.Message + ".\r\n";
+                    return isSuccess;
                 }
 
                 string strtemCkaid_2 = x509_P12Certificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
@@ -557,6 +560,7 @@ namespace IxbeVik
                     isSuccess = false;
 
                     this.outputstring += "09.0  Public Key function issue Try again -- .\r\n"; 
+                    return isSuccess;
                 }
 
                 List<Tuple<IObjectAttribute, ClassAttribute>> A_objectAttributess;
@@ -581,8 +585,7 @@ namespace IxbeVik
                
                 _selectedSlot.CreateObject(attributes);
 
-                // This is set after the certificate is created, regardless of the public-key
-                // outcome recorded above.
+                // This is set after the public key and the certificate are created.
                 isSuccess = true;
 
                 this.outputstring += "10.0  Import encryption certificate .\r\n"; 

@@ -52,21 +52,20 @@ namespace IxbeVik
                 }
                 catch (Exception ex)
                 {
-                    // On a parse failure this replaces the log rather than appending to it.
-                    // pfxCertificate stays null, so the next access throws and the outer catch
-                    // appends that message too.
-                    outputstring = "Failed to parse the pfx certificate file! Message:";
+                    // On a parse failure the reason is appended to the log and nothing is imported.
+                    outputstring += "Failed to parse the pfx certificate file! Message:";
                     outputstring += ex.Message + ".\r\n";
+                    return chk;
                 }
 
                 // Extract RSA key parameters
 
                 var ar = pfxCertificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
-                // ToString on a byte array returns its type name, so keyid is "System.Byte[]"
-                // followed by "1" or "2" and does not carry the tick digits held in Ckaid.
-                string keyid = Ckaid?.ToString() + ar;
+                // keyid is the tick digits held in Ckaid followed by "1" or "2", so each import
+                // gets its own id.
+                string keyid = Encoding.ASCII.GetString(Ckaid) + ar;
                 // keyName is one byte longer than keyid, so the ASCII id ends in a zero byte. For
-                // "System.Byte[]1" (14 chars) that is 15 bytes, and this exact byte sequence is
+                // 18 tick digits and the suffix that is 20 bytes, and this exact byte sequence is
                 // the CKA_ID shared by the private key, public key and certificate.
                 byte[] keyName = new byte[keyid.Length + 1];
                 Array.Clear(keyName, 0, keyName.Length);
@@ -195,8 +194,8 @@ namespace IxbeVik
 
                 outputstring += "08.0  Import Private Key.\r\n";
 
-                // A failure creating the public key is only logged here. The certificate import
-                // still runs, and chk can still end up true.
+                // A failure creating the public key is logged here and ends the import with false,
+                // so no certificate is imported without its public key.
                 try
                 {
 
@@ -290,6 +289,7 @@ namespace IxbeVik
                 {
                     chk = false;
                     outputstring += "09.  Public Key function issue Try again -- .\r\n";
+                    return chk;
                 }
 
 
@@ -316,8 +316,7 @@ namespace IxbeVik
                 }
 
                 _selectedSlot.CreateObject(objhandle);
-                // This is reached only if the certificate object was created, whatever happened to
-                // the public key step.
+                // This is reached only if the public key and the certificate object were created.
                 chk = true;
 
                 outputstring += "10.  Import encryption certificate .\r\n";
@@ -362,10 +361,10 @@ namespace IxbeVik
                 }
 
                 // Only the first private key whose CKA_ID is absent from the earlier snapshot is
-                // taken, even if several keys are new.
-                Pkcs11KeyInfo newPrivKeyPair1 = privatkeys.FirstOrDefault(k => !privateKeysBefore.Any(b => b.CkaId.SequenceEqual(k.CkaId)));
+                // taken, even if several keys are new. Keys without a CKA_ID are skipped.
+                Pkcs11KeyInfo newPrivKeyPair1 = privatkeys.FirstOrDefault(k => k.CkaId != null && !privateKeysBefore.Any(b => b.CkaId != null && b.CkaId.SequenceEqual(k.CkaId)));
 
-                Pkcs11KeyInfo newPublKeyPair2 = publickeys.FirstOrDefault(k => !publicKeysBefore.Any(b => b.CkaId.SequenceEqual(k.CkaId)));
+                Pkcs11KeyInfo newPublKeyPair2 = publickeys.FirstOrDefault(k => k.CkaId != null && !publicKeysBefore.Any(b => b.CkaId != null && b.CkaId.SequenceEqual(k.CkaId)));
 
                 // Ckaid is replaced only when the new private and public keys carry identical
                 // CKA_IDs. Otherwise it keeps its previous value and nothing is logged.

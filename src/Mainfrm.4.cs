@@ -71,8 +71,9 @@ namespace IxbeVik
                 }
                 catch (Exception ex)
                 {
-                    outputstring = "Failed to parse the pfx certificate file! Message:";
+                    outputstring += "Failed to parse the pfx certificate file! Message:";
                     outputstring += ex.Message + ".\r\n";
+                    return resstatus;
                 }
 
                 #region create
@@ -776,6 +777,7 @@ namespace IxbeVik
                 TokenLog Newform = new TokenLog();
                 this.MdiParent = this.MdiParent;
                 Newform.ShowDialog();
+                Newform.Dispose();
                 return Newform.txtpin;
             }
             catch

@@ -374,9 +374,10 @@ namespace IxbeVik
 
                 result = true;
             }
-            catch
+            catch (Exception e)
             {
                 result = false;
+                outputstring = outputstring + e.Message + ".\r\n";
             }
             return result;
         }
@@ -468,6 +469,7 @@ namespace IxbeVik
                 FileStream fs = new FileStream(DevicePath + PfxCertFileName, FileMode.Open, FileAccess.Read);
                 MemoryStream ms = new MemoryStream();
                 fs.CopyTo(ms);
+                fs.Close();
                 CERfilecontent = ms.ToArray();
 
                 if (CERfilecontent == null)
@@ -485,8 +487,9 @@ namespace IxbeVik
                 }
                 catch (Exception exception)
                 {
-                    outputstring = "11. Failed to parse the pfx certificate file! Message:";
+                    outputstring += "11. Failed to parse the pfx certificate file! Message:";
                     outputstring = outputstring + exception.Message + ".\r\n";
+                    return result;
                 }
 
 
@@ -564,11 +567,11 @@ namespace IxbeVik
                     }
                     else if (IObj.Type == 0x00000108)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_SIGN, (ulong)True), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_SIGN, Convert.ToBoolean(True)), classAtr);
                     }
                     else if (IObj.Type == 0x00000105)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_DECRYPT, (ulong)True), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_DECRYPT, Convert.ToBoolean(True)), classAtr);
                     }
                     else if (IObj.Type == 0x120)
                     {
@@ -660,11 +663,11 @@ namespace IxbeVik
                     }
                     else if (IObj.Type == 0x0000010A)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_VERIFY, (ulong)True), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_VERIFY, Convert.ToBoolean(True)), classAtr);
                     }
                     else if (IObj.Type == 0x00000104)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ENCRYPT, (ulong)True), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ENCRYPT, Convert.ToBoolean(True)), classAtr);
                     }
 
                 }

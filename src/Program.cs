@@ -38,7 +38,7 @@ namespace IxbeVik
                     this.outputstring += " 7.0 Encryption Certificate not downloaded in your local system";
                     RespCode = 6;
                     String k = this.PfxP12FailedAPI(this.RestURL, ApplicationNo, outputstring);
-                    this.Downloaded = true;
+                    this.Downloaded = false;
                 }
                 else
                 {
@@ -508,9 +508,10 @@ namespace IxbeVik
                 }
 
                 // The new key is the first private key whose CKA_ID byte sequence is absent from
-                // the earlier snapshot. The same rule picks the public key.
-                Pkcs11KeyInfo newKeyPri = privateKeysAfter.FirstOrDefault(k => !privateKeysBefore.Any(b => b.CkaId.SequenceEqual(k.CkaId)));
-                Pkcs11KeyInfo newKeyPub = publicKeysAfter.FirstOrDefault(k => !publicKeysBefore.Any(b => b.CkaId.SequenceEqual(k.CkaId)));
+                // the earlier snapshot. The same rule picks the public key. Keys without a CKA_ID
+                // are skipped, as in CreateCSRFromKey.
+                Pkcs11KeyInfo newKeyPri = privateKeysAfter.FirstOrDefault(k => k.CkaId != null && !privateKeysBefore.Any(b => b.CkaId != null && b.CkaId.SequenceEqual(k.CkaId)));
+                Pkcs11KeyInfo newKeyPub = publicKeysAfter.FirstOrDefault(k => k.CkaId != null && !publicKeysBefore.Any(b => b.CkaId != null && b.CkaId.SequenceEqual(k.CkaId)));
 
                 // A new pair counts only when both halves exist and share one CKA_ID. That ID is
                 // then stored in Ckaid for later steps.
@@ -524,7 +525,7 @@ namespace IxbeVik
 
                     // Without a matched new pair, the method stops if the token already held
                     // private keys. If it held none, the method continues with whatever newKeyPri
-                    // was found.
+                    // was found, and stops below when there is none.
                     if (this.privateKeysBefore.Count > 0)
                     {
                         this.outputstring = this.outputstring + "14.1 New key pair vs existing key(" + this.privateKeysBefore.Count + ")  Not matched." + "\r\n";
@@ -605,6 +606,7 @@ namespace IxbeVik
                 else
                 {
                     outputstring += "14.1 Private Key not found.\r\n";
+                    return flag = false;
                 }
 
                 outputstring += "14.2 CSR Generate successfully.\r\n";

@@ -15,7 +15,7 @@ namespace IxbeVik
         /// branch in BtnSubmit_Click runs.
         /// </summary>
         public Boolean IntVal;
-        private frmProgress objfrmShowProgress = new frmProgress();
+        private frmProgress objfrmShowProgress;
 
         String[] pkcs11librarypath32 = new String[5];
         String[] pkcs11librarypath64 = new String[5];
@@ -106,7 +106,7 @@ namespace IxbeVik
             pkcs11librarypath64[0] = @"C:\Windows\SysWOW64\SignatureP11.dll";           //Proxkey
             pkcs11librarypath64[1] = @"C:\Windows\SysWOW64\CryptoIDA_pkcs11.dll";       //mToken
             pkcs11librarypath64[2] = @"C:\Windows\SysWOW64\eps2003csp11v2.dll";         //ePass
-            pkcs11librarypath64[3] = @"C:\Windows\System64\InnaITPKCS11Driver.dll";     //SafeNet
+            pkcs11librarypath64[3] = @"C:\Windows\SysWOW64\InnaITPKCS11Driver.dll";     //SafeNet
             pkcs11librarypath64[4] = @"C:\Windows\SysWOW64\eToken.dll";                 //Gemalto
 
 
@@ -145,10 +145,9 @@ namespace IxbeVik
                         Program.TokenShortCode = "I";
                         strToken = pkcs11librarypath64[3];
                         IntVal = LoadLibraryForToken(strToken);
-                        return;
                     }
 
-                    else if (rdoProx.Checked)
+                    else if (rdoGemalto.Checked)
                     {
                         Program.TokenShortCode = "G";
                         strToken = pkcs11librarypath64[4];
@@ -185,7 +184,7 @@ namespace IxbeVik
                         IntVal = LoadLibraryForToken(strToken);
                     }
 
-                    else if (rdoProx.Checked)
+                    else if (rdoGemalto.Checked)
                     {
                         Program.TokenShortCode = "G";
                         strToken = pkcs11librarypath32[4];
@@ -244,6 +243,8 @@ namespace IxbeVik
                                     "Token driver not found.  Please make sure that Token driver/version.", " TOKEN DRIVER INFORMATION ",
                             MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 blFlag = false;
+                // The message is shown once; the check below would show it again.
+                return blFlag;
             }
 
             if (!blFlag)

@@ -49,7 +49,7 @@ for name in \
     'C:\Windows\SysWOW64\SignatureP11.dll' \
     'C:\Windows\SysWOW64\CryptoIDA_pkcs11.dll' \
     'C:\Windows\SysWOW64\eps2003csp11v2.dll' \
-    'C:\Windows\System64\InnaITPKCS11Driver.dll' \
+    'C:\Windows\SysWOW64\InnaITPKCS11Driver.dll' \
     'C:\Windows\SysWOW64\eToken.dll'
 do
     ln -s "$module" "$dir/lib/$name"

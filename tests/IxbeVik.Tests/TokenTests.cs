@@ -23,7 +23,7 @@ namespace IxbeVik.Tests
         private const string Driver = @"C:\Windows\SysWOW64\eps2003csp11v2.dll";
 
         [Fact]
-        public void TokenChoice_EpassByDefault_LoadsTheDriver_OrSaysItIsMissing()
+        public void TokenChoice_EpassByDefaultGemaltoOrSafeNet_LoadsTheDriver_OrSaysItIsMissing()
         {
             Stage.FreshToken();
             Program.CertType = "Signature";
@@ -38,6 +38,17 @@ namespace IxbeVik.Tests
                     choice.ShowDialog();
                     Assert.True(choice.IntVal);
                     Assert.Equal("E", Program.TokenShortCode);
+                    Assert.Empty(ui.Messages);
+
+                    foreach (string token in new[] { "rdoGemalto", "rdoSafeNet" })
+                    {
+                        choice = new frmChkToken();
+                        Priv.Get<RadioButton>(choice, "rdoePass").Checked = false;
+                        Priv.Get<RadioButton>(choice, token).Checked = true;
+                        choice.ShowDialog();
+                        Assert.True(choice.IntVal, token);
+                    }
+                    Assert.Equal("I", Program.TokenShortCode);
                     Assert.Empty(ui.Messages);
 
                     File.Delete(Path.Combine(Stage.Work, "token", "lib", Driver));
@@ -84,13 +95,31 @@ namespace IxbeVik.Tests
         }
 
         [Fact]
+        public void PfxImport_FromTheWorkFolderOrForSafeNet_GivesEachImportItsOwnId()
+        {
+            byte[] pfx = ServicePfx();
+            OnToken(m =>
+            {
+                Priv.Set(m, "UserName", "Vikram Shah");
+                Priv.Set(m, "PfxCertFileName", "x.pfx");
+                File.WriteAllBytes(Priv.Get<string>(m, "DevicePath") + "x.pfx", pfx);
+                Assert.True((bool)Priv.Call(m, "ImportPfxCertificate", "Pfx@1234"), Priv.Get<string>(m, "outputstring"));
+                Assert.True((bool)Priv.Call(m, "ImportPfxCertificateSafeNet", "Pfx@1234", pfx));
+                Assert.True((bool)Priv.Call(m, "ImportPfxCertificateSafeNet", "Pfx@1234", pfx));
+            });
+            Pkcs11Slot slot = Pkcs11Admin.Instance.Library.Slots.First();
+            slot.Reload();
+            Assert.Equal(3, slot.Certificates.Select(c => Convert.ToBase64String(c.CkaId)).Distinct().Count());
+            Assert.All(slot.Certificates, c => Assert.Equal(2, slot.Keys.Count(k => k.CkaId.SequenceEqual(c.CkaId))));
+        }
+
+        [Fact]
         public void Csr_FromTheTokenKey_IsIssuedWithTheSubjectInOrderAndTheTokensKey()
         {
             Mainfrm m = OnToken(m0 =>
             {
                 Priv.Set(m0, "UserName", "Asha Rao");
                 Priv.Call(m0, "Readexistingkeys");
-                Assert.True((bool)Priv.Call(m0, "GenerateKeyPair"));
                 Priv.Set(m0, "ServerParams", new ParamResponse
                 {
                     success = "true",
@@ -101,6 +130,10 @@ namespace IxbeVik.Tests
                     },
                 });
                 Priv.Get<TextBox>(m0, "txtAppNo").Text = "2001";
+                // Without a new key pair there is no CSR to send.
+                Assert.False((bool)Priv.Call(m0, "CreateCSRFromKeyNew"));
+                Assert.DoesNotContain("CSR Generate successfully", Priv.Get<string>(m0, "outputstring"));
+                Assert.True((bool)Priv.Call(m0, "GenerateKeyPair"));
                 Assert.True((bool)Priv.Call(m0, "CreateCSRFromKeyNew"));
             });
             X509Certificate cert = new X509CertificateParser().ReadCertificate(Priv.Get<byte[]>(m, "UserCERcontent"));
