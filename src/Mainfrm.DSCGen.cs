@@ -44,13 +44,9 @@ namespace IxbeVik
         private string RootCertName = "";
         private string CACertName = "";
         private string SubCACertName = "";
-        // Each pair names the one address of its setting.
         private string RootCertURL = ConfigurationManager.AppSettings["RootCertURL"];
-        private string RootCertURL22 = ConfigurationManager.AppSettings["RootCertURL"];
         private string VallabexCAURL = ConfigurationManager.AppSettings["VallabexCAURL"];
-        private string VallabexCAURL22 = ConfigurationManager.AppSettings["VallabexCAURL"];
         private string VallabexSubCAURL = ConfigurationManager.AppSettings["VallabexSubCAURL"];
-        private string VallabexSubCAURL22 = ConfigurationManager.AppSettings["VallabexSubCAURL"];
         private byte[] CERfilecontent;
         private byte[] UserCERcontent;
         private string P12Certpwd = "";
@@ -195,11 +191,11 @@ namespace IxbeVik
             if (Program.TokenShortCode != "P")
             {
                 if (!IsRootFind)
-                    outputstring += RootCerDwn(RootCertURL22) ? "06.1 Root certificate imported to Token.\r\n" : "10.1 Root certificate not imported to Token.\r\n";
+                    outputstring += RootCerDwn(RootCertURL) ? "06.1 Root certificate imported to Token.\r\n" : "10.1 Root certificate not imported to Token.\r\n";
                 if (!IsCaFind)
-                    outputstring += CACerDwn(VallabexCAURL22) ? "06.2 CA certificate imported to Token.\r\n" : "10.2 CA certificate not imported to Token.\r\n";
+                    outputstring += CACerDwn(VallabexCAURL) ? "06.2 CA certificate imported to Token.\r\n" : "10.2 CA certificate not imported to Token.\r\n";
                 if (!IsSubCaFind)
-                    outputstring += SubCaCerDwn(VallabexSubCAURL22) ? "06.3 Sub CA certificate imported to Token.\r\n" : "10.3 Sub CA certificate not imported to Token.\r\n";
+                    outputstring += SubCaCerDwn(VallabexSubCAURL) ? "06.3 Sub CA certificate imported to Token.\r\n" : "10.3 Sub CA certificate not imported to Token.\r\n";
                 _selectedSlot.Reload();
             }
 
@@ -310,9 +306,9 @@ namespace IxbeVik
         private void CheckCertificates()
         {
             List<string> labels = _selectedSlot.Certificates.Select(c => c.CkaLabel).ToList();
-            IsRootFind = labels.Contains(RootCertURL22.Split('/').Last());
-            IsCaFind = labels.Contains(VallabexCAURL22.Split('/').Last());
-            IsSubCaFind = labels.Contains(VallabexSubCAURL22.Split('/').Last());
+            IsRootFind = labels.Contains(RootCertURL.Split('/').Last());
+            IsCaFind = labels.Contains(VallabexCAURL.Split('/').Last());
+            IsSubCaFind = labels.Contains(VallabexSubCAURL.Split('/').Last());
             outputstring += "06.0 Chain on token - Root:" + IsRootFind + " CA:" + IsCaFind + " Sub CA:" + IsSubCaFind + "\r\n";
         }
 

@@ -147,7 +147,7 @@ namespace IxbeVik
                         {
                             if (!this.IsRootFind)
                             {
-                                bool rootDownload = this.RootCerDwn(this.RootCertURL22);
+                                bool rootDownload = this.RootCerDwn(this.RootCertURL);
 
                                 if (!rootDownload)
                                 {
@@ -167,7 +167,7 @@ namespace IxbeVik
 
                             if (!this.IsCaFind)
                             {
-                                bool caDownload = this.CACerDwn(this.VallabexCAURL22);
+                                bool caDownload = this.CACerDwn(this.VallabexCAURL);
 
                                 if (!caDownload)
                                 {
@@ -184,7 +184,7 @@ namespace IxbeVik
 
                             if (!this.IsSubCaFind)
                             {
-                                bool subcaDownload = this.SubCaCerDwn(this.VallabexSubCAURL22);
+                                bool subcaDownload = this.SubCaCerDwn(this.VallabexSubCAURL);
                                 if (!subcaDownload)
                                 {
                                     this.outputstring += "10.3 Sub CA certificate  " + Program.CertYear + " not import to Token.\r\n";
