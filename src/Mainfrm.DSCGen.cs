@@ -334,8 +334,8 @@ namespace IxbeVik
         /// </summary>
         private int Readexistingkeys()
         {
-            privateKeysBefore = _selectedSlot.Keys.Where(k => k.CkaClass == 3u).ToList();
-            publicKeysBefore = _selectedSlot.Keys.Where(k => k.CkaClass == 2u).ToList();
+            privateKeysBefore = _selectedSlot.Keys.Where(k => k.CkaClass == (ulong)CKO.CKO_PRIVATE_KEY).ToList();
+            publicKeysBefore = _selectedSlot.Keys.Where(k => k.CkaClass == (ulong)CKO.CKO_PUBLIC_KEY).ToList();
             return privateKeysBefore.Count + publicKeysBefore.Count;
         }
 

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows.Forms;
 using Net.Pkcs11Admin;
 using Net.Pkcs11Admin.Configuration;
+using Net.Pkcs11Interop.Common;
 using IxbeVik;
 
 
@@ -343,7 +344,7 @@ namespace IxbeVik
                     foreach (var key in this._selectedSlot.Keys)
                     {
                         // Identify private keys for the signing operation
-                        if (key.CkaClass == 3u)
+                        if (key.CkaClass == (ulong)CKO.CKO_PRIVATE_KEY)
                             privateKeysAfter.Add(key);
                         // Identify public keys for verification operation
                         else
@@ -499,10 +500,10 @@ namespace IxbeVik
                     foreach (var key in this._selectedSlot.Keys)
                     {
                         // Identify private keys for the signing operation
-                        if (key.CkaClass == 3u)
+                        if (key.CkaClass == (ulong)CKO.CKO_PRIVATE_KEY)
                             privateKeysAfter.Add(key);
                         // Identify public keys for verification operation
-                        else if (key.CkaClass == 2u)
+                        else if (key.CkaClass == (ulong)CKO.CKO_PUBLIC_KEY)
                             publicKeysAfter.Add(key);
                     }
                 }

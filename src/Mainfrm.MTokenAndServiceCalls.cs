@@ -97,7 +97,7 @@ namespace IxbeVik
                 // overwrites only the values it knows. An attribute reaches the token only if its
                 // configuration has GeneratePfxSetByDefault set. Overriding an attribute that
                 // lacks that flag has no effect.
-                List<Tuple<IObjectAttribute, ClassAttribute>> privKeyAttributes = StringUtils.GetCreateDefaultAttributes(Pkcs11Admin.Instance.Config.PrivateKeyAttributes, 0);
+                List<Tuple<IObjectAttribute, ClassAttribute>> privKeyAttributes = StringUtils.GetCreateDefaultAttributes(Pkcs11Admin.Instance.Config.PrivateKeyAttributes, (ulong)CKK.CKK_RSA);
                 for (int i = 0; i < privKeyAttributes.Count; i++)
                 {
                     IObjectAttribute attr = privKeyAttributes[i].Item1;
@@ -187,7 +187,7 @@ namespace IxbeVik
                 {
                     
                     //public key 
-                    List<Tuple<IObjectAttribute, ClassAttribute>> PublicKeyAttributes = StringUtils.GetCreateDefaultAttributes(Pkcs11Admin.Instance.Config.PublicKeyAttributes, 0);
+                    List<Tuple<IObjectAttribute, ClassAttribute>> PublicKeyAttributes = StringUtils.GetCreateDefaultAttributes(Pkcs11Admin.Instance.Config.PublicKeyAttributes, (ulong)CKK.CKK_RSA);
                     for (int i = 0; i < PublicKeyAttributes.Count; i++)
                     {
                         IObjectAttribute attr = PublicKeyAttributes[i].Item1;

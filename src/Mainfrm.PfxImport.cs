@@ -72,7 +72,7 @@ namespace IxbeVik
                 // characters stored in a 10-byte ID.
                 byte[] CkaidValue = new Byte[SwrdValue.Length + 1];
                 Array.Clear(CkaidValue, 0, CkaidValue.Length);
-                Array.Copy(ASCIIEncoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
+                Array.Copy(Encoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
 
                 //source: http://support.microsoft.com/kb/228604
                 string key = x509_P12Certificate.PrivateKey.ToXmlString(true);
@@ -90,13 +90,6 @@ namespace IxbeVik
 
                 IObjectAttributeFactory objFactory = Pkcs11Admin.Instance.Factories.ObjectAttributeFactory;
 
-                // The value 1 is passed as the boolean true to CKA_SIGN, CKA_DECRYPT, CKA_VERIFY
-                // and CKA_ENCRYPT.
-                byte P12UsageVAL = 1;
-                // In PKCS#11, key type 0 is CKK_RSA.
-                uint P12PublicKeyTypeVAL = 0;
-                uint P12PrivateKeyTypeVAL = 0;
-
                 // This builds the default RSA private-key template. The loop below replaces only
                 // the entries it recognises, and every other entry keeps its configured default.
                 var privateKeyTemplate = StringUtils.GetCreateDefaultAttributes(Pkcs11Admin.Instance.Config.PrivateKeyAttributes, (ulong)CKK.CKK_RSA);
@@ -110,8 +103,7 @@ namespace IxbeVik
 
                     if (objAtrType.Type == (ulong)CKA.CKA_CLASS)
                     {
-                        // In PKCS#11, object class 3 is CKO_PRIVATE_KEY.
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (UInt64)3), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PRIVATE_KEY), classAttribute);
                     }
 
                     else if (objAtrType.Type == (ulong)CKA.CKA_TOKEN)
@@ -131,7 +123,7 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_LABEL)
                     {
-                        byte[] P12Label = ASCIIEncoding.ASCII.GetBytes("ImportPrikey");
+                        byte[] P12Label = Encoding.ASCII.GetBytes("ImportPrikey");
                         privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_LABEL, P12Label), classAttribute);
 
                     }
@@ -145,15 +137,15 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, (ulong)P12PrivateKeyTypeVAL), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_SIGN)
                     {
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_SIGN, Convert.ToBoolean(P12UsageVAL)), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_SIGN, true), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_DECRYPT)
                     {
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_DECRYPT, Convert.ToBoolean(P12UsageVAL)), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_DECRYPT, true), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_MODULUS)
                     {
@@ -215,8 +207,7 @@ namespace IxbeVik
 
                     if (objAtrType.Type == (ulong)CKA.CKA_CLASS)
                     {
-                        // In PKCS#11, object class 2 is CKO_PUBLIC_KEY.
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (UInt64)2), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PUBLIC_KEY), classAttribute);
                     }
 
                     else if (objAtrType.Type == (ulong)CKA.CKA_TOKEN)
@@ -230,7 +221,7 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_LABEL)
                     {
-                        byte[] KeyLabel = ASCIIEncoding.ASCII.GetBytes("importPubKey");
+                        byte[] KeyLabel = Encoding.ASCII.GetBytes("importPubKey");
                         publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_LABEL, KeyLabel), classAttribute);
 
                     }
@@ -242,15 +233,15 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, (ulong)P12PublicKeyTypeVAL), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_VERIFY)
                     {
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_VERIFY, Convert.ToBoolean(P12UsageVAL)), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_VERIFY, true), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_ENCRYPT)
                     {
-                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_ENCRYPT, Convert.ToBoolean(P12UsageVAL)), classAttribute);
+                        publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_ENCRYPT, true), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_MODULUS)
                     {
@@ -332,7 +323,7 @@ namespace IxbeVik
             // The tick count is kept in Ckaid_Ren, and its UTF-8 digits are kept in Ckaid, so
             // other code can reuse the same identifier.
             this.Ckaid_Ren = dt;
-            this.Ckaid = ASCIIEncoding.UTF8.GetBytes(Ckaid_Ren.ToString());
+            this.Ckaid = Encoding.UTF8.GetBytes(Ckaid_Ren.ToString());
             try
             {
                 string strPfxCertFileName = PfxCertFileName;
@@ -361,7 +352,7 @@ namespace IxbeVik
                 // overload.
                 byte[] CkaidValue = new Byte[SwrdValue.Length + 1];
                 Array.Clear(CkaidValue, 0, CkaidValue.Length);
-                Array.Copy(ASCIIEncoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
+                Array.Copy(Encoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
 
                 //source: http://support.microsoft.com/kb/228604
                 string key = x509_P12Certificate.PrivateKey.ToXmlString(true);
@@ -386,8 +377,7 @@ namespace IxbeVik
 
                     if (objAtrType.Type == (ulong)CKA.CKA_CLASS)
                     {
-                        // In PKCS#11, object class 3 is CKO_PRIVATE_KEY.
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (UInt64)3), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PRIVATE_KEY), classAttribute);
                     }
 
                     else if (objAtrType.Type == (ulong)CKA.CKA_TOKEN)
@@ -407,7 +397,7 @@ namespace IxbeVik
                     {
                         // The private and public key share the label built from the user name, so
                         // both appear under one name on the token.
-                        byte[] KeyLabel = ASCIIEncoding.ASCII.GetBytes(this.Keylable);
+                        byte[] KeyLabel = Encoding.ASCII.GetBytes(this.Keylable);
                         privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_LABEL, KeyLabel), classAttribute);
 
                     }
@@ -420,9 +410,7 @@ namespace IxbeVik
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
-                        // This overload passes CKK_RSA and bool usage flags directly, where the
-                        // first overload uses numeric values.
-                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, (CKK.CKK_RSA)), classAttribute);
+                        privateKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAttribute);
                     }
                     else if (objAtrType.Type == (ulong)CKA.CKA_SIGN)
                     {
@@ -493,8 +481,7 @@ namespace IxbeVik
 
                         if (objAtrType.Type == (ulong)CKA.CKA_CLASS)
                         {
-                            // In PKCS#11, object class 2 is CKO_PUBLIC_KEY.
-                            publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (UInt64)2), classAttribute);
+                            publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PUBLIC_KEY), classAttribute);
                         }
 
                         else if (objAtrType.Type == (ulong)CKA.CKA_TOKEN)
@@ -510,7 +497,7 @@ namespace IxbeVik
                         }
                         else if (objAtrType.Type == (ulong)CKA.CKA_LABEL)
                         {
-                            byte[] KeyLabel = ASCIIEncoding.ASCII.GetBytes(this.Keylable);
+                            byte[] KeyLabel = Encoding.ASCII.GetBytes(this.Keylable);
                             publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_LABEL, KeyLabel), classAttribute);
 
                         }
@@ -523,7 +510,7 @@ namespace IxbeVik
                         }
                         else if (objAtrType.Type == (ulong)CKA.CKA_KEY_TYPE)
                         {
-                            publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, (CKK.CKK_RSA)), classAttribute);
+                            publicKeyTemplate[i] = new Tuple<IObjectAttribute, ClassAttribute>(objFactory.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAttribute);
                         }
                         else if (objAtrType.Type == (ulong)CKA.CKA_VERIFY)
                         {

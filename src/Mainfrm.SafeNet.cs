@@ -351,11 +351,10 @@ namespace IxbeVik
                 {
                     foreach (Pkcs11KeyInfo val in _selectedSlot.Keys)
                     {
-                        // CkaClass 3 is CKO_PRIVATE_KEY and 2 is CKO_PUBLIC_KEY. Other object
-                        // classes are ignored.
-                        if (val.CkaClass == 3)
+                        // Other object classes are ignored.
+                        if (val.CkaClass == (ulong)CKO.CKO_PRIVATE_KEY)
                             privatkeys.Add(val);
-                        else if (val.CkaClass == 2)
+                        else if (val.CkaClass == (ulong)CKO.CKO_PUBLIC_KEY)
                             publickeys.Add(val);
                     }
                 }

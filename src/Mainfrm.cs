@@ -524,30 +524,26 @@ namespace IxbeVik
 
                 IObjectAttributeFactory of = Net.Pkcs11Admin.Pkcs11Admin.Instance.Factories.ObjectAttributeFactory;
 
-                byte True = 1;
-                uint publicLabel = 0;
-                uint privateLabel = 0;
+                List<Tuple<IObjectAttribute, ClassAttribute>> list = (StringUtils.GetCreateDefaultAttributes(Net.Pkcs11Admin.Pkcs11Admin.Instance.Config.PrivateKeyAttributes, (ulong)CKK.CKK_RSA));
 
-                List<Tuple<IObjectAttribute, ClassAttribute>> list = (StringUtils.GetCreateDefaultAttributes(Net.Pkcs11Admin.Pkcs11Admin.Instance.Config.PrivateKeyAttributes, 0));
-
-                for (int n = 0; n < (int)(list.Count); n++)
+                for (int n = 0; n < list.Count; n++)
                 {
                     IObjectAttribute IObj = list[n].Item1;
                     ClassAttribute classAtr = list[n].Item2;
 
-                    if (IObj.Type == 0)
+                    if (IObj.Type == (ulong)CKA.CKA_CLASS)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_CLASS, (ulong)3), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PRIVATE_KEY), classAtr);
                     }
-                    else if (IObj.Type == 1)
+                    else if (IObj.Type == (ulong)CKA.CKA_TOKEN)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_TOKEN, true), classAtr);
                     }
-                    else if (IObj.Type == 2)
+                    else if (IObj.Type == (ulong)CKA.CKA_PRIVATE)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PRIVATE, true), classAtr);
                     }
-                    else if (IObj.Type == 0x00000170)
+                    else if (IObj.Type == (ulong)CKA.CKA_MODIFIABLE)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_MODIFIABLE, true), classAtr);
                     }
@@ -557,51 +553,51 @@ namespace IxbeVik
                         byte[] privateLabelBytes = Encoding.ASCII.GetBytes("ImportPrikey");
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_LABEL, privateLabelBytes), classAtr);
                     }
-                    else if (IObj.Type == 0x00000102)
+                    else if (IObj.Type == (ulong)CKA.CKA_ID)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ID, ckaId), classAtr);
                     }
-                    else if (IObj.Type == 0x00000100)
+                    else if (IObj.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_KEY_TYPE, (ulong)privateLabel), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAtr);
                     }
-                    else if (IObj.Type == 0x00000108)
+                    else if (IObj.Type == (ulong)CKA.CKA_SIGN)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_SIGN, Convert.ToBoolean(True)), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_SIGN, true), classAtr);
                     }
-                    else if (IObj.Type == 0x00000105)
+                    else if (IObj.Type == (ulong)CKA.CKA_DECRYPT)
                     {
-                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_DECRYPT, Convert.ToBoolean(True)), classAtr);
+                        list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_DECRYPT, true), classAtr);
                     }
-                    else if (IObj.Type == 0x120)
+                    else if (IObj.Type == (ulong)CKA.CKA_MODULUS)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_MODULUS, m_modulus), classAtr);
                     }
-                    else if (IObj.Type == 0x122)
+                    else if (IObj.Type == (ulong)CKA.CKA_PUBLIC_EXPONENT)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PUBLIC_EXPONENT, m_exponent), classAtr);
                     }
-                    else if (IObj.Type == 0x123)
+                    else if (IObj.Type == (ulong)CKA.CKA_PRIVATE_EXPONENT)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PRIVATE_EXPONENT, m_d), classAtr);
                     }
-                    else if (IObj.Type == 0x124)
+                    else if (IObj.Type == (ulong)CKA.CKA_PRIME_1)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PRIME_1, m_p), classAtr);
                     }
-                    else if (IObj.Type == 0x125)
+                    else if (IObj.Type == (ulong)CKA.CKA_PRIME_2)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PRIME_2, m_q), classAtr);
                     }
-                    else if (IObj.Type == 0x126)
+                    else if (IObj.Type == (ulong)CKA.CKA_EXPONENT_1)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_EXPONENT_1, m_dp), classAtr);
                     }
-                    else if (IObj.Type == 0x127)
+                    else if (IObj.Type == (ulong)CKA.CKA_EXPONENT_2)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_EXPONENT_2, m_dq), classAtr);
                     }
-                    else if (IObj.Type == 0x128)
+                    else if (IObj.Type == (ulong)CKA.CKA_COEFFICIENT)
                     {
                         list[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_COEFFICIENT, m_qinv), classAtr);
                     }
@@ -618,22 +614,22 @@ namespace IxbeVik
                 outputstring += "12.1 Import Primery Key.\r\n";
 
 
-                List<Tuple<IObjectAttribute, ClassAttribute>> list2 = (StringUtils.GetCreateDefaultAttributes(Net.Pkcs11Admin.Pkcs11Admin.Instance.Config.PublicKeyAttributes, 0));
+                List<Tuple<IObjectAttribute, ClassAttribute>> list2 = (StringUtils.GetCreateDefaultAttributes(Net.Pkcs11Admin.Pkcs11Admin.Instance.Config.PublicKeyAttributes, (ulong)CKK.CKK_RSA));
 
-                for (int n = 0; n < (int)(list2.Count); n++)
+                for (int n = 0; n < list2.Count; n++)
                 {
                     IObjectAttribute IObj = list2[n].Item1;
                     ClassAttribute classAtr = list2[n].Item2;
 
-                    if (IObj.Type == 0)
+                    if (IObj.Type == (ulong)CKA.CKA_CLASS)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_CLASS, (ulong)2), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_CLASS, (ulong)CKO.CKO_PUBLIC_KEY), classAtr);
                     }
-                    else if (IObj.Type == 1)
+                    else if (IObj.Type == (ulong)CKA.CKA_TOKEN)
                     {
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_TOKEN, true), classAtr);
                     }
-                    else if (IObj.Type == 2)
+                    else if (IObj.Type == (ulong)CKA.CKA_PRIVATE)
                     {
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PRIVATE, true), classAtr);
                     }
@@ -643,31 +639,31 @@ namespace IxbeVik
                         byte[] publicLabelBytes = Encoding.ASCII.GetBytes("importPubKey");
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_LABEL, publicLabelBytes), classAtr);
                     }
-                    else if (IObj.Type == 0x00000102)
+                    else if (IObj.Type == (ulong)CKA.CKA_ID)
                     {
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ID, ckaId), classAtr);
                     }
-                    else if (IObj.Type == 0x00000100)
+                    else if (IObj.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_KEY_TYPE, (ulong)publicLabel), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_KEY_TYPE, CKK.CKK_RSA), classAtr);
                     }
                     //Modulus
-                    else if (IObj.Type == 0x00000120)
+                    else if (IObj.Type == (ulong)CKA.CKA_MODULUS)
                     {
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_MODULUS, m_modulus), classAtr);
                     }
                     //Public Exponent
-                    else if (IObj.Type == 0x00000122)
+                    else if (IObj.Type == (ulong)CKA.CKA_PUBLIC_EXPONENT)
                     {
                         list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_PUBLIC_EXPONENT, m_exponent), classAtr);
                     }
-                    else if (IObj.Type == 0x0000010A)
+                    else if (IObj.Type == (ulong)CKA.CKA_VERIFY)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_VERIFY, Convert.ToBoolean(True)), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_VERIFY, true), classAtr);
                     }
-                    else if (IObj.Type == 0x00000104)
+                    else if (IObj.Type == (ulong)CKA.CKA_ENCRYPT)
                     {
-                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ENCRYPT, Convert.ToBoolean(True)), classAtr);
+                        list2[n] = new Tuple<IObjectAttribute, ClassAttribute>(of.Create(CKA.CKA_ENCRYPT, true), classAtr);
                     }
 
                 }
