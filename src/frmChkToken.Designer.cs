@@ -99,7 +99,7 @@ namespace IxbeVik
             this.RdomToken.Text = "mToken ";
             this.RdomToken.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.RdomToken.UseVisualStyleBackColor = false;
-            this.RdomToken.Click += new System.EventHandler(this.RdodownSystem_Click);
+            this.RdomToken.Click += new System.EventHandler(this.RdoToken_Click);
             // 
             // rdoProx
             // 
@@ -118,7 +118,7 @@ namespace IxbeVik
             this.rdoProx.Text = "Proxkey ";
             this.rdoProx.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.rdoProx.UseVisualStyleBackColor = false;
-            this.rdoProx.Click += new System.EventHandler(this.RdodownSystem_Click);
+            this.rdoProx.Click += new System.EventHandler(this.RdoToken_Click);
             // 
             // groupBox1
             // 
@@ -157,7 +157,7 @@ namespace IxbeVik
             this.rdoGemalto.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.rdoGemalto.UseVisualStyleBackColor = false;
             this.rdoGemalto.Visible = false;
-            this.rdoGemalto.Click += new System.EventHandler(this.RdodownSystem_Click);
+            this.rdoGemalto.Click += new System.EventHandler(this.RdoToken_Click);
             // 
             // rdoePass
             // 
@@ -174,7 +174,7 @@ namespace IxbeVik
             this.rdoePass.Text = "ePass2003";
             this.rdoePass.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.rdoePass.UseVisualStyleBackColor = false;
-            this.rdoePass.Click += new System.EventHandler(this.RdodownSystem_Click);
+            this.rdoePass.Click += new System.EventHandler(this.RdoToken_Click);
             // 
             // rdoSafeNet
             // 
@@ -192,7 +192,7 @@ namespace IxbeVik
             this.rdoSafeNet.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
             this.rdoSafeNet.UseVisualStyleBackColor = false;
             this.rdoSafeNet.Visible = false;
-            this.rdoSafeNet.Click += new System.EventHandler(this.RdodownSystem_Click);
+            this.rdoSafeNet.Click += new System.EventHandler(this.RdoToken_Click);
             // 
             // frmChkToken
             // 

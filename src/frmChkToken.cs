@@ -14,7 +14,7 @@ namespace IxbeVik
         /// Holds the result of the last LoadLibraryForToken call. It keeps its earlier value if no
         /// branch in BtnSubmit_Click runs.
         /// </summary>
-        public Boolean IntVal;
+        public Boolean TokenValid;
         private frmProgress objfrmShowProgress;
 
         String[] pkcs11librarypath32 = new String[5];
@@ -50,7 +50,7 @@ namespace IxbeVik
         /// This handler is shared by every token radio button and clears all the others, so exactly
         /// one model stays selected even though the hidden ones sit outside the visible layout.
         /// </summary>
-        private void RdodownSystem_Click(object sender, EventArgs e)
+        private void RdoToken_Click(object sender, EventArgs e)
         {
             if (rdoProx.Checked)
             {
@@ -123,35 +123,35 @@ namespace IxbeVik
                         // token even when loading fails.
                         Program.TokenShortCode = "P";
                         strToken = pkcs11librarypath64[0];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (RdomToken.Checked)
                     {
                         Program.TokenShortCode = "M";
                         strToken = pkcs11librarypath64[1];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoePass.Checked)
                     {
                         Program.TokenShortCode = "E";
                         strToken = pkcs11librarypath64[2];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoSafeNet.Checked)
                     {
                         Program.TokenShortCode = "I";
                         strToken = pkcs11librarypath64[3];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoGemalto.Checked)
                     {
                         Program.TokenShortCode = "G";
                         strToken = pkcs11librarypath64[4];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
                 }
                 else
@@ -160,35 +160,35 @@ namespace IxbeVik
                     {
                         Program.TokenShortCode = "P";
                         strToken = pkcs11librarypath32[0];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (RdomToken.Checked)
                     {
                         Program.TokenShortCode = "M";
                         strToken = pkcs11librarypath32[1];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoePass.Checked)
                     {
                         Program.TokenShortCode = "E";
                         strToken = pkcs11librarypath32[2];
-                        IntVal = LoadLibraryForToken(strToken); ;
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoSafeNet.Checked)
                     {
                         Program.TokenShortCode = "I";
                         strToken = pkcs11librarypath32[3];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
 
                     else if (rdoGemalto.Checked)
                     {
                         Program.TokenShortCode = "G";
                         strToken = pkcs11librarypath32[4];
-                        IntVal = LoadLibraryForToken(strToken);
+                        TokenValid = LoadLibraryForToken(strToken);
                     }
                 }          
             }
@@ -198,7 +198,7 @@ namespace IxbeVik
                 throw new System.Exception("An error has occured: " + ex.Message);
             }
             // The dialog closes after every attempt, whether it succeeded or failed. Callers read
-            // IntVal to learn the outcome.
+            // TokenValid to learn the outcome.
             this.Close();
         }
 

@@ -426,7 +426,7 @@ namespace IxbeVik
                 objvalidToken.ShowDialog();
                 objvalidToken.Dispose();
 
-                return objvalidToken.IntVal;
+                return objvalidToken.TokenValid;
             }
             catch { return false; }
         }

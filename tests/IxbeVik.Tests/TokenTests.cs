@@ -36,7 +36,7 @@ namespace IxbeVik.Tests
                     frmChkToken choice = new frmChkToken();
                     Assert.True(Priv.Get<RadioButton>(choice, "rdoePass").Checked);
                     choice.ShowDialog();
-                    Assert.True(choice.IntVal);
+                    Assert.True(choice.TokenValid);
                     Assert.Equal("E", Program.TokenShortCode);
                     Assert.Empty(ui.Messages);
 
@@ -46,7 +46,7 @@ namespace IxbeVik.Tests
                         Priv.Get<RadioButton>(choice, "rdoePass").Checked = false;
                         Priv.Get<RadioButton>(choice, token).Checked = true;
                         choice.ShowDialog();
-                        Assert.True(choice.IntVal, token);
+                        Assert.True(choice.TokenValid, token);
                     }
                     Assert.Equal("I", Program.TokenShortCode);
                     Assert.Empty(ui.Messages);
@@ -54,7 +54,7 @@ namespace IxbeVik.Tests
                     File.Delete(Path.Combine(Stage.Work, "token", "lib", Driver));
                     choice = new frmChkToken();
                     choice.ShowDialog();
-                    Assert.False(choice.IntVal);
+                    Assert.False(choice.TokenValid);
                     Assert.Contains(ui.Messages, t => t.Contains("Token driver not found."));
                 });
             }
