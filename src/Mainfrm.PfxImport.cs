@@ -30,7 +30,7 @@ namespace IxbeVik
             // Next has an exclusive upper bound, so r is always an eight-digit number from
             // 10000000 to 99999998. This makes the ID prefix a fixed length.
             int r = random.Next(10000000, 99999999);
-            string getString = r.ToString();
+            string randomDigits = r.ToString();
 
             try
             {
@@ -63,16 +63,16 @@ namespace IxbeVik
 
                 // The final ID digit is "1" when the private key reports a key exchange algorithm,
                 // otherwise "2".
-                string strtemCkaid_2 = x509_P12Certificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
+                string ckaidSuffix = x509_P12Certificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
 
-                string SwrdValue = getString + strtemCkaid_2;
+                string ckaidText = randomDigits + ckaidSuffix;
 
                 // The buffer is one byte longer than the ASCII text, so the ID ends with a zero
                 // byte. For example, r = 12345678 with suffix "1" gives "123456781", which is 9
                 // characters stored in a 10-byte ID.
-                byte[] CkaidValue = new Byte[SwrdValue.Length + 1];
+                byte[] CkaidValue = new Byte[ckaidText.Length + 1];
                 Array.Clear(CkaidValue, 0, CkaidValue.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
+                Array.Copy(Encoding.ASCII.GetBytes(ckaidText), 0, CkaidValue, 0, ckaidText.Length);
 
                 //source: http://support.microsoft.com/kb/228604
                 string key = x509_P12Certificate.PrivateKey.ToXmlString(true);
@@ -183,17 +183,17 @@ namespace IxbeVik
 
                 // Only attributes flagged GeneratePfxSetByDefault are sent. If a value set above
                 // is not flagged, it never reaches the token.
-                var privateKeyTemplationgCom = new List<IObjectAttribute>();
+                var privateKeyAttributes = new List<IObjectAttribute>();
 
                 foreach (var attribute in privateKeyTemplate)
                 {
                     if (attribute.Item2.GeneratePfxSetByDefault)
-                        privateKeyTemplationgCom.Add(attribute.Item1);
+                        privateKeyAttributes.Add(attribute.Item1);
                 }
 
                 // The private key is created first, and any failure here skips the public key and
                 // the certificate.
-                _selectedSlot.CreateObject(privateKeyTemplationgCom);
+                _selectedSlot.CreateObject(privateKeyAttributes);
 
                 this.outputstring += "08.  Import Primery Key.\r\n"; 
 
@@ -253,34 +253,34 @@ namespace IxbeVik
                     }
                 }
 
-                var publickeyTemplationgCom = new List<IObjectAttribute>();
+                var publicKeyAttributes = new List<IObjectAttribute>();
 
                 foreach (var attribute in publicKeyTemplate)
                 {
                     if (attribute.Item2.GeneratePfxSetByDefault)
-                        publickeyTemplationgCom.Add(attribute.Item1);
+                        publicKeyAttributes.Add(attribute.Item1);
                 }
 
-                _selectedSlot.CreateObject(publickeyTemplationgCom);
+                _selectedSlot.CreateObject(publicKeyAttributes);
 
                 this.outputstring += "09.  Import Public Key.\r\n"; 
 
-                List<Tuple<IObjectAttribute, ClassAttribute>> A_objectAttributess;
+                List<Tuple<IObjectAttribute, ClassAttribute>> certificateAttributes;
 
                 // This builds the certificate template from the raw DER bytes and the shared ID.
-                A_objectAttributess = _selectedSlot.ImportPfxCER(strPfxCertFileName, rawCert, CkaidValue);
+                certificateAttributes = _selectedSlot.ImportPfxCER(strPfxCertFileName, rawCert, CkaidValue);
 
                 if (_selectedSlot == null)
                     this.outputstring += "Slot not loaded.\r\n";
 
-                if (A_objectAttributess == null)
+                if (certificateAttributes == null)
                     this.outputstring += "Object Attributes not found.\r\n";
 
                 var attributes = new List<IObjectAttribute>();
 
                 // Certificate attributes are filtered by CreateSetByDefault, unlike the key
                 // templates, which use GeneratePfxSetByDefault.
-                foreach (var attribute in A_objectAttributess)
+                foreach (var attribute in certificateAttributes)
                 {
                     if (attribute.Item2.CreateSetByDefault)
                         attributes.Add(attribute.Item1);
@@ -341,18 +341,18 @@ namespace IxbeVik
                     return isSuccess;
                 }
 
-                string strtemCkaid_2 = x509_P12Certificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
+                string ckaidSuffix = x509_P12Certificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
 
                 // The ID text is the decimal tick count plus the "1" or "2" suffix. For example,
                 // 637000000000000000 with suffix "1" gives 19 characters, stored with a trailing
                 // zero in a 20-byte ID.
-                string SwrdValue = this.Ckaid_Ren.ToString() + strtemCkaid_2;
+                string ckaidText = this.Ckaid_Ren.ToString() + ckaidSuffix;
 
                 // The extra zero byte makes the ID end in 0x00, matching the layout of the first
                 // overload.
-                byte[] CkaidValue = new Byte[SwrdValue.Length + 1];
+                byte[] CkaidValue = new Byte[ckaidText.Length + 1];
                 Array.Clear(CkaidValue, 0, CkaidValue.Length);
-                Array.Copy(Encoding.ASCII.GetBytes(SwrdValue), 0, CkaidValue, 0, SwrdValue.Length);
+                Array.Copy(Encoding.ASCII.GetBytes(ckaidText), 0, CkaidValue, 0, ckaidText.Length);
 
                 //source: http://support.microsoft.com/kb/228604
                 string key = x509_P12Certificate.PrivateKey.ToXmlString(true);
@@ -455,17 +455,17 @@ namespace IxbeVik
                 }
 
                 // Only attributes flagged GeneratePfxSetByDefault are sent to the token.
-                var privateKeyTemplationgCom = new List<IObjectAttribute>();
+                var privateKeyAttributes = new List<IObjectAttribute>();
 
                 foreach (var attribute in privateKeyTemplate)
                 {
                     if (attribute.Item2.GeneratePfxSetByDefault)
-                        privateKeyTemplationgCom.Add(attribute.Item1);
+                        privateKeyAttributes.Add(attribute.Item1);
                 }
 
                 // A failure creating the private key jumps to the outer catch and stops the
                 // import, leaving no public key or certificate.
-                _selectedSlot.CreateObject(privateKeyTemplationgCom);
+                _selectedSlot.CreateObject(privateKeyAttributes);
 
                 this.outputstring += "08.0  Import Private Key.\r\n"; 
 
@@ -530,15 +530,15 @@ namespace IxbeVik
                         }
                     }
 
-                    var publickeyTemplationgCom = new List<IObjectAttribute>();
+                    var publicKeyAttributes = new List<IObjectAttribute>();
 
                     foreach (var attribute in publicKeyTemplate)
                     {
                         if (attribute.Item2.GeneratePfxSetByDefault)
-                            publickeyTemplationgCom.Add(attribute.Item1);
+                            publicKeyAttributes.Add(attribute.Item1);
                     }
 
-                    _selectedSlot.CreateObject(publickeyTemplationgCom);
+                    _selectedSlot.CreateObject(publicKeyAttributes);
 
                     this.outputstring += "09.0  Import Public Key.\r\n"; 
                 }
@@ -550,21 +550,21 @@ namespace IxbeVik
                     return isSuccess;
                 }
 
-                List<Tuple<IObjectAttribute, ClassAttribute>> A_objectAttributess;
+                List<Tuple<IObjectAttribute, ClassAttribute>> certificateAttributes;
                 // The certificate is created with the same CkaidValue as the keys, which completes
                 // the ID-linked set.
-                A_objectAttributess = _selectedSlot.ImportPfxCER(strPfxCertFileName, rawCert, CkaidValue);
+                certificateAttributes = _selectedSlot.ImportPfxCER(strPfxCertFileName, rawCert, CkaidValue);
                 if (_selectedSlot == null)
                     this.outputstring += "Slot not loaded.\r\n";
 
-                if (A_objectAttributess == null)
+                if (certificateAttributes == null)
                     this.outputstring += "Object Attributes not found.\r\n";
 
                 var attributes = new List<IObjectAttribute>();
 
                 // Certificate attributes are filtered by CreateSetByDefault rather than
                 // GeneratePfxSetByDefault.
-                foreach (var attribute in A_objectAttributess)
+                foreach (var attribute in certificateAttributes)
                 {
                     if (attribute.Item2.CreateSetByDefault)
                         attributes.Add(attribute.Item1);
