@@ -373,9 +373,6 @@ namespace IxbeVik
 				return;
 			}
 
-			// ===============================
-			// CALL API USING LOADER SERVICE
-			// ===============================
 			bool Result = await LoaderService.RunAsync(async () =>
 			{
 				// The blocking HttpWebRequest call runs on a pool thread so the loader stays
@@ -465,9 +462,6 @@ namespace IxbeVik
 				return;
 			}
 
-			// ===============================
-			// CALL API USING LOADER SERVICE
-			// ===============================
 			bool result = await LoaderService.RunAsync(async () =>
 			{
 				return await Task.Run(() =>
@@ -492,9 +486,6 @@ namespace IxbeVik
 				return;
 			}
 
-			// ===============================
-			// SUCCESS
-			// ===============================
 			ut.LogError(
 				"\r\n1.0 Applicant (" + txtAppId.Text.Trim() +
 				") authenticated successfully. Time: " +
