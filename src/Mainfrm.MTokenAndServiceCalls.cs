@@ -347,23 +347,23 @@ namespace IxbeVik
         /// </summary>
         public static string SucessAPI(string url, string ApplicationNo, string Logs, long Ckaid_Ren)
         {
-            string macAddresses = url + "getdscdownloadcomplete";
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
-            NO.token_name = "U-"+ TokenName;
-            NO.logs = Logs;
-            NO.KeyID = Ckaid_Ren;
-            NO.CerStep = CurrentCerStep;
-            NO.ResponseCode = RespCode;
+            string apiUrl = url + "getdscdownloadcomplete";
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
+            report.token_name = "U-"+ TokenName;
+            report.logs = Logs;
+            report.KeyID = Ckaid_Ren;
+            report.CerStep = CurrentCerStep;
+            report.ResponseCode = RespCode;
 
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
 
             // This call allows 45 s, while the failure reports allow 30 s.
@@ -372,24 +372,14 @@ namespace IxbeVik
 
             using (var streamWriter = httpWebRequest.GetRequestStream())
             {
-                streamWriter.Write(byte1, 0, byte1.Length);
+                streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
             }
-            long length = 0;
-            try
+            using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
             {
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                {
-                    length = response.ContentLength;
-                    StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string returnstring = "";
-                    returnstring = sr.ReadToEnd().Trim();
-                    sr.Close();
-                    return returnstring;
-                }
-            }
-            catch
-            {
-                throw;
+                StreamReader sr = new StreamReader(response.GetResponseStream());
+                string returnstring = sr.ReadToEnd().Trim();
+                sr.Close();
+                return returnstring;
             }
         }
 
@@ -399,24 +389,24 @@ namespace IxbeVik
         /// </summary>
         public static string DSCFailedAPI(string url, string ApplicationNo, string Logs, long Ckaid_Ren)
         {
-            string macAddresses = url + "getdscdownloadfailed";
+            string apiUrl = url + "getdscdownloadfailed";
             Utility utt = new Utility();
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
-            NO.token_name = TokenName;
-            NO.logs = Logs;
-            NO.KeyID = Ckaid_Ren;
-            NO.CerStep = CurrentCerStep;
-            NO.ResponseCode = RespCode;
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
+            report.token_name = TokenName;
+            report.logs = Logs;
+            report.KeyID = Ckaid_Ren;
+            report.CerStep = CurrentCerStep;
+            report.ResponseCode = RespCode;
 
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
 
             httpWebRequest.Timeout = 30000;
@@ -427,16 +417,12 @@ namespace IxbeVik
                 // also handled by the WebException branch.
                 using (var streamWriter = httpWebRequest.GetRequestStream())
                 {
-                    streamWriter.Write(byte1, 0, byte1.Length);
+                    streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
                 }
-
-                long length = 0;
                 using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    length = response.ContentLength;
                     StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string returnstring = "";
-                    returnstring = sr.ReadToEnd().Trim();
+                    string returnstring = sr.ReadToEnd().Trim();
                     sr.Close();
                     return returnstring;
                 }
@@ -470,47 +456,36 @@ namespace IxbeVik
         /// </summary>
         public static string APIFailed_Del(string url, string ApplicationNo, string Logs, long Ckaid_Ren, string Apifail)
         {
-            string macAddresses = url + "apifailed";
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
+            string apiUrl = url + "apifailed";
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
             // The failure tag is appended to the token name, e.g. "T1" and "x" give "T1-x".
-            NO.token_name = TokenName+"-"+Apifail;
-            NO.logs = Logs;
-            NO.KeyID = Ckaid_Ren;
-            NO.CerStep = CurrentCerStep;
-            NO.ResponseCode = RespCode;
+            report.token_name = TokenName+"-"+Apifail;
+            report.logs = Logs;
+            report.KeyID = Ckaid_Ren;
+            report.CerStep = CurrentCerStep;
+            report.ResponseCode = RespCode;
 
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
             
-            try
+            using (var streamWriter = httpWebRequest.GetRequestStream())
             {
-                using (var streamWriter = httpWebRequest.GetRequestStream())
-                {
-                    streamWriter.Write(byte1, 0, byte1.Length);
-                }
-
-                long length = 0;
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                {
-                    length = response.ContentLength;
-                    StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string returnstring = "";
-                    returnstring = sr.ReadToEnd().Trim();
-                    sr.Close();
-                    return returnstring;
-                }
+                streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
             }
-            catch
+            using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
             {
-                throw;
+                StreamReader sr = new StreamReader(response.GetResponseStream());
+                string returnstring = sr.ReadToEnd().Trim();
+                sr.Close();
+                return returnstring;
             }
         }
 
@@ -520,24 +495,24 @@ namespace IxbeVik
         /// </summary>
         public static string APIFailed(string url, string ApplicationNo, string Logs, long Ckaid_Ren, string Apifail)
         {
-            string macAddresses = url + "apifailed";
+            string apiUrl = url + "apifailed";
             Utility utt= new Utility();
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
-            NO.token_name = TokenName + "-" + Apifail;
-            NO.logs = Logs;
-            NO.KeyID = Ckaid_Ren;
-            NO.CerStep = CurrentCerStep;
-            NO.ResponseCode = RespCode;
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
+            report.token_name = TokenName + "-" + Apifail;
+            report.logs = Logs;
+            report.KeyID = Ckaid_Ren;
+            report.CerStep = CurrentCerStep;
+            report.ResponseCode = RespCode;
 
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
 
             httpWebRequest.Timeout = 30000;
@@ -546,10 +521,8 @@ namespace IxbeVik
             {
                 using (var streamWriter = httpWebRequest.GetRequestStream())
                 {
-                    streamWriter.Write(byte1, 0, byte1.Length);
+                    streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
                 }
-
-                long length = 0;
                 using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
                     using (var responseStream = new StreamReader(response.GetResponseStream()))
@@ -590,21 +563,21 @@ namespace IxbeVik
         /// </summary>
         public string SucessP12API(string url, string ApplicationNo, string Logs)
         {
-            string macAddresses = url + "getp12downloadNow";
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
-            NO.token_name = TokenName;
-            NO.logs = Logs;
-            NO.ResponseCode = RespCode;
+            string apiUrl = url + "getp12downloadNow";
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
+            report.token_name = TokenName;
+            report.logs = Logs;
+            report.ResponseCode = RespCode;
 
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
             httpWebRequest.Timeout = 30000;
             httpWebRequest.ReadWriteTimeout = 30000;
@@ -613,15 +586,12 @@ namespace IxbeVik
             {
                 using (var streamWriter = httpWebRequest.GetRequestStream())
                 {
-                    streamWriter.Write(byte1, 0, byte1.Length);
+                    streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
                 }
-                long length = 0;
                 using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    length = response.ContentLength;
                     StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string returnstring = "";
-                    returnstring = sr.ReadToEnd().Trim();
+                    string returnstring = sr.ReadToEnd().Trim();
                     sr.Close();
                     return returnstring;
                 }
@@ -638,21 +608,21 @@ namespace IxbeVik
         /// </summary>
         public string PfxP12FailedAPI(string url, string ApplicationNo, string Logs)
         {
-            string macAddresses = url + "getp12downloadNowfailed";
+            string apiUrl = url + "getp12downloadNowfailed";
             Utility utt = new Utility();
-            AppID NO = new AppID();
-            NO.applicationid = ApplicationNo;
-            NO.token_serial_no = TokenSerialNumber;
-            NO.token_name = TokenName;
-            NO.logs = Logs;
-            NO.ResponseCode = RespCode;
+            AppID report = new AppID();
+            report.applicationid = ApplicationNo;
+            report.token_serial_no = TokenSerialNumber;
+            report.token_name = TokenName;
+            report.logs = Logs;
+            report.ResponseCode = RespCode;
             var serializer = new JavaScriptSerializer();
-            string serializedResult = serializer.Serialize(NO);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(macAddresses);
+            string serializedResult = serializer.Serialize(report);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(apiUrl);
             httpWebRequest.Method = "POST";
             var utf8Encoding = new UTF8Encoding();
-            byte[] byte1 = utf8Encoding.GetBytes(serializedResult);
-            httpWebRequest.ContentLength = byte1.Length;
+            byte[] bodyBytes = utf8Encoding.GetBytes(serializedResult);
+            httpWebRequest.ContentLength = bodyBytes.Length;
             httpWebRequest.ContentType = "application/json";
 
             httpWebRequest.Timeout = 30000;
@@ -660,18 +630,14 @@ namespace IxbeVik
 
             using (var streamWriter = httpWebRequest.GetRequestStream())
             {
-                streamWriter.Write(byte1, 0, byte1.Length);
+                streamWriter.Write(bodyBytes, 0, bodyBytes.Length);
             }
-
-            long length = 0;
             try
             {
                 using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    length = response.ContentLength;
                     StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string returnstring = "";
-                    returnstring = sr.ReadToEnd().Trim();
+                    string returnstring = sr.ReadToEnd().Trim();
                     sr.Close();
                     return returnstring;
                 }
@@ -743,22 +709,15 @@ namespace IxbeVik
             {
                 if (!string.IsNullOrEmpty(GetcertRep.Certfile))
                 {
-                    string CERURI = GetcertRep.Certfile;
-                    string replacedstring = CERURI;
                     // This strips JSON-escaped slashes, e.g. "a\/b\/c.pfx" becomes "a/b/c.pfx".
                     // The file name is the last path segment, "c.pfx".
-                    replacedstring = replacedstring.Replace("\\", "");                    
-                    String[] words = replacedstring.Split('/');
-                    PfxCertFileName = words.Last().ToString();
+                    string certUrl = GetcertRep.Certfile.Replace("\\", "");
+                    PfxCertFileName = certUrl.Split('/').Last();
 
-                    using (WebClient client = new WebClient())
-                    {
-                        UserCERcontent = null;
-                        // UserCERcontent is cleared first, so a failed download does not leave the
-                        // previous content in place.
-                        var content = DownloadFile(replacedstring);
-                        UserCERcontent = content;
-                    }
+                    UserCERcontent = null;
+                    // UserCERcontent is cleared first, so a failed download does not leave the
+                    // previous content in place.
+                    UserCERcontent = DownloadFile(certUrl);
                 }
                 else outputstring += "CER json empty.\r\n";
                 outputstring += "09. Get CER Content.\r\n";

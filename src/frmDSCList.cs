@@ -72,22 +72,12 @@ namespace IxbeVik
             {
                 stream.Write(bytes, 0, bytes.Length);
             }
-            long length = 0;
-            try
+            using (var response = (System.Net.HttpWebResponse)request.GetResponse())
             {
-                using (var response = (System.Net.HttpWebResponse)request.GetResponse())
-                {
-                    length = response.ContentLength;
-                    StreamReader sr = new StreamReader(response.GetResponseStream());
-                    string result = "";
-                    result = sr.ReadToEnd().Trim();
-                    sr.Close();
-                    return result;
-                }
-            }
-            catch
-            {
-                throw;
+                StreamReader sr = new StreamReader(response.GetResponseStream());
+                string result = sr.ReadToEnd().Trim();
+                sr.Close();
+                return result;
             }
         }
         /// <summary>

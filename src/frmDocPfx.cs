@@ -119,7 +119,7 @@ namespace IxbeVik
         /// <returns></returns>
         public static string POST(string url, string jsonContent)
         {
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create((string)url);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
             httpWebRequest.Method = "POST";
 
             var data = new UTF8Encoding().GetBytes(jsonContent);
@@ -131,22 +131,12 @@ namespace IxbeVik
             {
                 stream.Write(data, 0, data.Length);
             }
-            long length = 0;
-            try
+            using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
             {
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                {
-                    length = response.ContentLength;
-                    var lstream = new StreamReader(response.GetResponseStream());
-                    string streamRead = "";
-                    streamRead = lstream.ReadToEnd().Trim();
-                    lstream.Close();
-                    return streamRead;
-                }
-            }
-            catch
-            {
-                throw;
+                var lstream = new StreamReader(response.GetResponseStream());
+                string streamRead = lstream.ReadToEnd().Trim();
+                lstream.Close();
+                return streamRead;
             }
         }
         /// <summary>
@@ -170,7 +160,7 @@ namespace IxbeVik
             Forlogs.ResponseCode = RespCode;
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             string jsonContent = serializer.Serialize(Forlogs);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create((string)APIUrl);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(APIUrl);
             httpWebRequest.Method = "POST";
 
             var data = new UTF8Encoding().GetBytes(jsonContent);
@@ -182,22 +172,12 @@ namespace IxbeVik
             {
                 stream.Write(data, 0, data.Length);
             }
-            long length = 0;
-            try
+            using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
             {
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                {
-                    length = response.ContentLength;
-                    var lstream = new StreamReader(response.GetResponseStream());
-                    string streamRead = "";
-                    streamRead = lstream.ReadToEnd().Trim();
-                    lstream.Close();
-                    return streamRead;
-                }
-            }
-            catch
-            {
-                throw;
+                var lstream = new StreamReader(response.GetResponseStream());
+                string streamRead = lstream.ReadToEnd().Trim();
+                lstream.Close();
+                return streamRead;
             }
         }
         /// <summary>
@@ -221,7 +201,7 @@ namespace IxbeVik
             Forlogs.ResponseCode = RespCode;
             JavaScriptSerializer serializer = new JavaScriptSerializer();
             string jsonContent = serializer.Serialize(Forlogs);
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create((string)APIUrl);
+            var httpWebRequest = (HttpWebRequest)WebRequest.Create(APIUrl);
             httpWebRequest.Method = "POST";
 
             var data = new UTF8Encoding().GetBytes(jsonContent);
@@ -233,22 +213,12 @@ namespace IxbeVik
             {
                 stream.Write(data, 0, data.Length);
             }
-            long length = 0;
-            try
+            using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
             {
-                using (var response = (HttpWebResponse)httpWebRequest.GetResponse())
-                {
-                    length = response.ContentLength;
-                    var lstream = new StreamReader(response.GetResponseStream());
-                    string streamRead = "";
-                    streamRead = lstream.ReadToEnd().Trim();
-                    lstream.Close();
-                    return streamRead;
-                }
-            }
-            catch
-            {
-                throw;
+                var lstream = new StreamReader(response.GetResponseStream());
+                string streamRead = lstream.ReadToEnd().Trim();
+                lstream.Close();
+                return streamRead;
             }
         }
 
@@ -260,21 +230,21 @@ namespace IxbeVik
         {
             APIUrl = RestURL + "getissuanceinfo";
 
-            TokenNo Dsclist = new TokenNo();
-            Dsclist.Application_id = ApplicationNo;
-            Dsclist.Challenge_Code = ChallengeCode;
-            Dsclist.ResponseCode = RespCode;
-            Dsclist.CertTypeEx = "p10";
+            TokenNo request = new TokenNo();
+            request.Application_id = ApplicationNo;
+            request.Challenge_Code = ChallengeCode;
+            request.ResponseCode = RespCode;
+            request.CertTypeEx = "p10";
 
             // StartProgress returns at once, because the dialog opens on its own thread while POST
             // blocks this one.
             StartProgress("Loading...");
             Thread.Sleep(50);
-            JavaScriptSerializer jSearializer = new JavaScriptSerializer();
-            string jsonString = jSearializer.Serialize(Dsclist);
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            string jsonString = serializer.Serialize(request);
             string response = POST(APIUrl, jsonString);
-            JavaScriptSerializer javatScript = new JavaScriptSerializer();
-            IssunceParams = javatScript.Deserialize<ParamIssuance>(response);
+            JavaScriptSerializer deserializer = new JavaScriptSerializer();
+            IssunceParams = deserializer.Deserialize<ParamIssuance>(response);
 
             CloseProgress();
             // If success is null, ToUpper throws, and the exception is caught in DSCGen as a
@@ -307,22 +277,22 @@ namespace IxbeVik
         private bool DocSignerp12API()
         {
             APIUrl = RestURL + "downloadDocumentSigner";
-            EncrPost Dsclist = new EncrPost();
-            Dsclist.application_id = ApplicationNo;
-            Dsclist.challenge_code = ChallengeCode;
+            EncrPost request = new EncrPost();
+            request.application_id = ApplicationNo;
+            request.challenge_code = ChallengeCode;
             // The password entered by the user is sent to the service in the request body; the
             // service is expected to protect the .pfx with it.
-            Dsclist.certpass = this.P12Certpwd;
-            Dsclist.realeseyear = Program.CertYear;
+            request.certpass = this.P12Certpwd;
+            request.realeseyear = Program.CertYear;
 
-            JavaScriptSerializer jSearializer = new JavaScriptSerializer();
-            string jsonString = jSearializer.Serialize(Dsclist);
+            JavaScriptSerializer serializer = new JavaScriptSerializer();
+            string jsonString = serializer.Serialize(request);
             StartProgress("Please Wait...");
             Thread.Sleep(50);
             string response = POST(APIUrl, jsonString);
-            JavaScriptSerializer javatScript = new JavaScriptSerializer();
+            JavaScriptSerializer deserializer = new JavaScriptSerializer();
             EncrRep = new EncrResponce();
-            EncrRep = javatScript.Deserialize<EncrResponce>(response);
+            EncrRep = deserializer.Deserialize<EncrResponce>(response);
             CloseProgress();
             // The check compares text case-insensitively, so "false" and "FALSE" both count as
             // failure; any other value, including "0", counts as success.
@@ -339,18 +309,14 @@ namespace IxbeVik
                 // and the success call is made.
                 if (!string.IsNullOrEmpty(EncrRep.path))
                 {
-                    string base64encodepath = EncrRep.path;
-                    string base64_decode = base64encodepath;
-                    // Every backslash is stripped before the value is used as a download URL; the
-                    // value is not base64-decoded despite the variable name.
-                    base64_decode=base64_decode.Replace(@"\","") ;
-                    string[] arr1 = base64_decode.Split('/');
+                    // Every backslash is stripped before the value is used as a download URL.
+                    string downloadUrl = EncrRep.path.Replace(@"\", "");
                     using (WebClient client = new WebClient())
                     {
                         // The file is written as SysP12FilePath + "/" + PfxCertFileName, so it
                         // lands in the chosen folder under the name set in DSCGen, for example
                         // "XTCert" + Program.APPNo + ".pfx".
-                        client.DownloadFile(base64_decode, SysP12FilePath + "/" + PfxCertFileName);
+                        client.DownloadFile(downloadUrl, SysP12FilePath + "/" + PfxCertFileName);
                         outputstring = outputstring + "\r\n4.  Document Signe Certificate downloaded successfully in your local system. Location is " + SysP12FilePath;
                         MessageBox.Show("DOCUMENT SIGNE CERTIFICATE downloaded successfully." + "\r\nLocation is " + SysP12FilePath + "/" + PfxCertFileName, "DOWNLOAD INFORMATION", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                         ut.LogError("6.0 DOCUMENT SIGNE CERTIFICATE downloaded successfully in your local system. Location is " + SysP12FilePath + "/" + PfxCertFileName);
@@ -370,7 +336,7 @@ namespace IxbeVik
         {
             using (WebClient client = new WebClient())
             {
-                return client.DownloadData((string)absoluteUrl);
+                return client.DownloadData(absoluteUrl);
             }
         }
         /// <summary>
@@ -385,12 +351,12 @@ namespace IxbeVik
                 // RespCode 6 marks a failed download and 1 a completed one; these values are sent
                 // to the service in ResponseCode.
                 RespCode = 6;
-                string done1 = DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
+                DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
             }
             else
             {
                 RespCode = 1;
-                string done = SucessAPI(RestURL, ApplicationNo, outputstring, 0);
+                SucessAPI(RestURL, ApplicationNo, outputstring, 0);
                 // The shared row is cleared only after a success report.
                 Program.dtoDSCRow = null;
             }
@@ -433,7 +399,7 @@ namespace IxbeVik
                 // The report goes to the same service, so it may fail too.
                 try
                 {
-                    string done = DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
+                    DSCFailedAPI(RestURL, ApplicationNo, outputstring, 0);
                 }
                 catch { }
                 MessageBox.Show("Dear " + UserName + ",\r\nDOCUMENT SIGNER CERTIFICATE Failed to download. "

@@ -99,14 +99,7 @@ namespace IxbeVik
 			System.Net.ServicePointManager.SecurityProtocol =
 				SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-			try
-			{
-				System.Net.ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
-			}
-			catch
-			{
-				throw;
-			}
+			System.Net.ServicePointManager.SecurityProtocol |= SecurityProtocolType.Tls12;
 
 			var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 			httpWebRequest.Method = "POST";
@@ -125,12 +118,8 @@ namespace IxbeVik
 				}
 
 				// Get Response
-				long len = 0;
-
 				using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
 				{
-					len = httpResponse.ContentLength;
-
 					var sr = new System.IO.StreamReader(httpResponse.GetResponseStream());
 					result = sr.ReadToEnd().Trim();
 
@@ -161,15 +150,10 @@ namespace IxbeVik
 			httpWebRequest.ContentType = "application/json";
 			try
 			{
-				long len = 0;
-
 				using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
 				{
-					len = httpResponse.ContentLength;
-
 					var sr = new System.IO.StreamReader(httpResponse.GetResponseStream());
-					string result = "";
-					result = sr.ReadToEnd().Trim();
+					string result = sr.ReadToEnd().Trim();
 					sr.Close();
 					return result;
 				}
