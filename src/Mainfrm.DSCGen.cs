@@ -119,15 +119,15 @@ namespace IxbeVik
         /// </summary>
         private bool IssuanceinfoAPI()
         {
-            TokenNo Dsclist = new TokenNo();
-            Dsclist.Application_id = ApplicationNo;
-            Dsclist.Challenge_Code = ChallengeCode;
-            Dsclist.ResponseCode = RespCode;
-            Dsclist.CertTypeEx = "p10";
+            TokenNo request = new TokenNo();
+            request.Application_id = ApplicationNo;
+            request.Challenge_Code = ChallengeCode;
+            request.ResponseCode = RespCode;
+            request.CertTypeEx = "p10";
 
             Apifail = "getissuanceinfo";
             JavaScriptSerializer js = new JavaScriptSerializer();
-            string response = POST(RestURL + "getissuanceinfo", js.Serialize(Dsclist));
+            string response = POST(RestURL + "getissuanceinfo", js.Serialize(request));
             Apifail = "";
             IssunceParams = js.Deserialize<ParamIssuance>(response);
             ServerParams = js.Deserialize<ParamResponse>(response);
@@ -153,12 +153,12 @@ namespace IxbeVik
         {
             outputstring += "03. The signature certificate process has started.\r\n";
 
-            int po = LoadLibraryForToken();
+            int libraryStatus = LoadLibraryForToken();
             TokenName = TokenName.Replace('\0', ' ').Trim();
-            if (po > 0)
+            if (libraryStatus > 0)
             {
                 outputstring += "04. Library not found.\r\n";
-                MessageBox.Show("Dear " + UserName + ",\r\n" + (po == 1 ? "1. Please Check Token in USB Slot. \r\n 2. If already inserted then install token driver."
+                MessageBox.Show("Dear " + UserName + ",\r\n" + (libraryStatus == 1 ? "1. Please Check Token in USB Slot. \r\n 2. If already inserted then install token driver."
                     : "Token not found. Please insert token in USB Slot."), "Token Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 RespCode = 2;
                 getDscStatus();
@@ -317,10 +317,10 @@ namespace IxbeVik
         /// </summary>
         private void getDscStatus()
         {
-            AppID NO = new AppID() { applicationid = ApplicationNo, token_serial_no = TokenSerialNumber, token_name = TokenName, logs = outputstring, KeyID = Ckaid_Ren, CerStep = CurrentCerStep, ResponseCode = RespCode };
+            AppID report = new AppID() { applicationid = ApplicationNo, token_serial_no = TokenSerialNumber, token_name = TokenName, logs = outputstring, KeyID = Ckaid_Ren, CerStep = CurrentCerStep, ResponseCode = RespCode };
             try
             {
-                POST(RestURL + "getdscstatus", new JavaScriptSerializer().Serialize(NO));
+                POST(RestURL + "getdscstatus", new JavaScriptSerializer().Serialize(report));
             }
             catch (Exception ex)
             {

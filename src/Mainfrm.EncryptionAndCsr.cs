@@ -38,14 +38,14 @@ namespace IxbeVik
                 {
                     this.outputstring += " 7.0 Encryption Certificate not downloaded in your local system";
                     RespCode = 6;
-                    String k = this.PfxP12FailedAPI(this.RestURL, ApplicationNo, outputstring);
+                    this.PfxP12FailedAPI(this.RestURL, ApplicationNo, outputstring);
                     this.Downloaded = false;
                 }
                 else
                 {
                     outputstring = outputstring + "07. Encryption Certificate downloaded successfully in your local system. Location :" + SysP12FilePath;
                     RespCode = 1;
-                    String result = this.SucessP12API(this.RestURL, ApplicationNo, outputstring);
+                    this.SucessP12API(this.RestURL, ApplicationNo, outputstring);
                     
                     // The pending DSC row is cleared only after a successful delivery. On failure
                     // it is kept.
@@ -60,7 +60,7 @@ namespace IxbeVik
                 String TokenPin = "12345678";
                 bool flag;
 
-                int po = this.LoadLibraryForToken();
+                int libraryStatus = this.LoadLibraryForToken();
 
                 // Token info fields can carry NUL characters. The name is cleaned of them and
                 // trimmed, but Models only has them replaced.
@@ -70,15 +70,15 @@ namespace IxbeVik
                 // A nonzero result means the library was not loaded. Codes 1 and 2 each show their
                 // own message, and any other nonzero code is only logged before RespCode 2 is
                 // reported.
-                if (po > 0)
+                if (libraryStatus > 0)
                 {
                     outputstring += "04. Library not found.\r\n";
 
-                    if(po == 1)
+                    if(libraryStatus == 1)
                         MessageBox.Show("Dear " + UserName + ",\r\n1. Please Check Token in USB Slot. \r\n 2. If already inserted then " +
                         "install token driver.", "Token Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
-                    if (po == 2)
+                    if (libraryStatus == 2)
                         MessageBox.Show("Dear " + UserName + ",\r\n" + "Token not found. Please insert token in USB Slot.", "Token Information", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                     RespCode = 2;
@@ -226,7 +226,6 @@ namespace IxbeVik
                             flag = this.ImportPfxCertificate(this.P12Certpwd, this.CERfilecontent);
                         }
                         CloseProgress();
-                        CloseProgress();
                         // The result codes sent here are 1 for success and 6 for a failed import,
                         // the same codes the local-save path uses.
                         if (flag)
@@ -235,7 +234,7 @@ namespace IxbeVik
                             RespCode = 1;
                             Program.dtoDSCRow = null;
 
-                            String result = this.SucessP12API(this.RestURL, ApplicationNo, this.outputstring);
+                            this.SucessP12API(this.RestURL, ApplicationNo, this.outputstring);
 
 
                             MessageBox.Show("Dear " + UserName + ",\r\n" + "Encryption Certificate downloaded successfully and imported to the token. Time.\r\n", " Information ", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
@@ -244,7 +243,7 @@ namespace IxbeVik
                         {
                             this.outputstring = this.outputstring + "10.1 Encryption certificate not imported to token. Time : " + string.Format("{0:MM/dd/yyyy HH:mm:ss}", DateTime.Now) + "\r\n";
                             RespCode = 6;
-                            String k = this.PfxP12FailedAPI(this.RestURL, ApplicationNo, this.outputstring);
+                            this.PfxP12FailedAPI(this.RestURL, ApplicationNo, this.outputstring);
                             MessageBox.Show("Dear " + UserName + ",\r\n" + "Encryption DSC does not import to Token." + DEVICE_MEMORY + " Please check the details and try again...", " Information ", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
                     }

@@ -49,18 +49,13 @@ namespace IxbeVik
             if (!string.IsNullOrEmpty(jsonResult))
             {
                 var js = new JavaScriptSerializer();
-                var googleSearchResultObj = js.Deserialize<ResData>(jsonResult);
-                string CError = googleSearchResultObj.success;
-                var atts1 = googleSearchResultObj.message;
-                string CMessage = atts1.cerpath;
-                string url = CMessage;
-                url = url.Replace("\\", "");
-                string[] A_Str = url.Split(new char[] { '/' });
-                CertFileName = A_Str.Last().ToString();
+                ResData cerResult = js.Deserialize<ResData>(jsonResult);
+                string url = cerResult.message.cerpath.Replace("\\", "");
+                CertFileName = url.Split('/').Last();
 
                 using (WebClient Client = new WebClient())
                 {
-                    Client.DownloadFile(url, DevicePath + A_Str.Last().ToString());
+                    Client.DownloadFile(url, DevicePath + CertFileName);
                 }
             }
             else
@@ -80,22 +75,12 @@ namespace IxbeVik
             if (!string.IsNullOrEmpty(jsonResult))
             {
                 var js = new JavaScriptSerializer();
-                var googleSearchResultObj = js.Deserialize<ResData>(jsonResult);
-                string CError = googleSearchResultObj.success;
-                var atts1 = googleSearchResultObj.message;
-                string CMessage = atts1.cerpath;
-                string url = CMessage;
-                url = url.Replace("\\", "");
-                string[] A_Str = url.Split(new char[] { '/' });
-                CertFileName = A_Str.Last().ToString();
+                ResData cerResult = js.Deserialize<ResData>(jsonResult);
+                string url = cerResult.message.cerpath.Replace("\\", "");
+                CertFileName = url.Split('/').Last();
 
-                using (WebClient Client = new WebClient())
-                {
-                    UserCERcontent = null;
-
-                    byte[] test = DownloadFile(url);
-                    UserCERcontent = test;
-                }
+                UserCERcontent = null;
+                UserCERcontent = DownloadFile(url);
             }
             else
                 outputstring += "14.2 CER json empty.\r\n";
@@ -188,16 +173,10 @@ namespace IxbeVik
                 System.Threading.Thread.Sleep(30);
                 string url = RootCerURL;
                 url = url.Replace("\\", "");
-                string[] A_Str = url.Split(new char[] { '/' });
-                RootCertName = A_Str.Last().ToString();
+                RootCertName = url.Split('/').Last();
 
-                using (WebClient Client = new WebClient())
-                {
-                    CERfilecontent = null;
-
-                    byte[] test = DownloadFile(url);
-                    CERfilecontent = test;
-                }
+                CERfilecontent = null;
+                CERfilecontent = DownloadFile(url);
 
                 bool result = ImportRootCertificate();
                 CloseProgress();
@@ -219,16 +198,10 @@ namespace IxbeVik
                 System.Threading.Thread.Sleep(30);
                 string url = VallabexCA;
                 url = url.Replace("\\", "");
-                string[] A_Str = url.Split(new char[] { '/' });
-                CACertName = A_Str.Last().ToString();
+                CACertName = url.Split('/').Last();
 
-                using (WebClient Client = new WebClient())
-                {
-                    CERfilecontent = null;
-
-                    byte[] test = DownloadFile(url);
-                    CERfilecontent = test;
-                }
+                CERfilecontent = null;
+                CERfilecontent = DownloadFile(url);
 
                 bool result = ImportCaCertificate();
                 CloseProgress();
@@ -249,16 +222,10 @@ namespace IxbeVik
                 System.Threading.Thread.Sleep(30);
                 string url = VallabexSubCA;
                 url = url.Replace("\\", "");
-                string[] A_Str = url.Split(new char[] { '/' });
-                SubCACertName = A_Str.Last().ToString();
+                SubCACertName = url.Split('/').Last();
 
-                using (WebClient Client = new WebClient())
-                {
-                    CERfilecontent = null;
-
-                    byte[] test = DownloadFile(url);
-                    CERfilecontent = test;
-                }
+                CERfilecontent = null;
+                CERfilecontent = DownloadFile(url);
 
                 bool result = ImportSubCaCertificate();
                 CloseProgress();
@@ -493,13 +460,13 @@ namespace IxbeVik
                 }
 
 
-                string tee;
+                string ckaidSuffix;
                 if (x509cert.PrivateKey.KeyExchangeAlgorithm != null)
-                    tee = "1";
+                    ckaidSuffix = "1";
                 else
-                    tee = "2";
+                    ckaidSuffix = "2";
 
-                string id = rstr + tee;
+                string id = rstr + ckaidSuffix;
 
                 byte[] ckaId;
 
