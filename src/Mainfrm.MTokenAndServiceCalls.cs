@@ -61,13 +61,13 @@ namespace IxbeVik
             try
             {
                 string certPfxFileName = PfxCertFileName;
-                X509Certificate2 ckCerFile = null;
+                X509Certificate2 pfxCertificate = null;
                 try
                 {
                     // Exportable is required because ToXmlString(true) below must read the private
                     // parameters. Without it, export throws and the outer catch records the
                     // failure.
-                    ckCerFile = new X509Certificate2(fileContent, strCertPwd, X509KeyStorageFlags.Exportable);
+                    pfxCertificate = new X509Certificate2(fileContent, strCertPwd, X509KeyStorageFlags.Exportable);
                 }
                 catch (Exception ex)
                 {
@@ -77,10 +77,10 @@ namespace IxbeVik
                 }
 
                 #region create
-                int rescreatedid = Readexistingkeys();
+                Readexistingkeys();
 
                 //private key import
-                string privatekey = ckCerFile.PrivateKey.ToXmlString(true);
+                string privatekey = pfxCertificate.PrivateKey.ToXmlString(true);
 
                 //value xml decode         
                 byte[] modulus = Convert.FromBase64String(this.XmlGetValue(privatekey, "/RSAKeyValue/Modulus"));
@@ -91,7 +91,7 @@ namespace IxbeVik
                 byte[] dp = Convert.FromBase64String(this.XmlGetValue(privatekey, "/RSAKeyValue/DP"));
                 byte[] dq = Convert.FromBase64String(this.XmlGetValue(privatekey, "/RSAKeyValue/DQ"));
                 byte[] qInv = Convert.FromBase64String(this.XmlGetValue(privatekey, "/RSAKeyValue/InverseQ"));
-                byte[] CERvalue = ckCerFile.GetRawCertData();
+                byte[] CERvalue = pfxCertificate.GetRawCertData();
                 IObjectAttributeFactory objectAttributeFactory = Pkcs11Admin.Instance.Factories.ObjectAttributeFactory;
                 // The configured private key defaults are loaded first, and the loop below
                 // overwrites only the values it knows. An attribute reaches the token only if its
@@ -122,8 +122,8 @@ namespace IxbeVik
                     }
                     else if (attr.Type == (uint)CKA.CKA_LABEL)
                     {
-                        byte[] Value1 = Encoding.ASCII.GetBytes(Keylable);
-                        privKeyAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(objectAttributeFactory.Create(CKA.CKA_LABEL, Value1), cfg);
+                        byte[] labelBytes = Encoding.ASCII.GetBytes(Keylable);
+                        privKeyAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(objectAttributeFactory.Create(CKA.CKA_LABEL, labelBytes), cfg);
                     }
                     else if (attr.Type == (uint)CKA.CKA_KEY_TYPE)
                     {
@@ -208,8 +208,8 @@ namespace IxbeVik
                         }
                         else if (attr.Type == (uint)CKA.CKA_LABEL)
                         {
-                            byte[] Value1 = Encoding.ASCII.GetBytes(Keylable);
-                            PublicKeyAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(objectAttributeFactory.Create(CKA.CKA_LABEL, Value1), cfg);
+                            byte[] labelBytes = Encoding.ASCII.GetBytes(Keylable);
+                            PublicKeyAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(objectAttributeFactory.Create(CKA.CKA_LABEL, labelBytes), cfg);
                         }
                         else if (attr.Type == (uint)CKA.CKA_KEY_TYPE)
                         {

@@ -33,8 +33,8 @@ namespace IxbeVik
             Random rnd = new Random();
             // The label is the first 10 characters of UserName with spaces removed, plus a number
             // from 1 to 98. For example, "John Smith" becomes "JohnSmith42".
-            var x = UserName.Length > 10 ? UserName.Substring(0, 10): UserName;
-            Keylable = x.Replace(" ","") + rnd.Next(1, 99);
+            var userNameSmall = UserName.Length > 10 ? UserName.Substring(0, 10): UserName;
+            Keylable = userNameSmall.Replace(" ","") + rnd.Next(1, 99);
             // Ckaid holds the UTF-8 decimal digits of the current UTC tick count, one byte per
             // digit.
             Ckaid_Ren = DateTime.UtcNow.Ticks;
@@ -60,17 +60,17 @@ namespace IxbeVik
 
                 // Extract RSA key parameters
 
-                var ar = pfxCertificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
+                var ckaidSuffix = pfxCertificate.PrivateKey.KeyExchangeAlgorithm != null ? "1" : "2";
                 // keyid is the tick digits held in Ckaid followed by "1" or "2", so each import
                 // gets its own id.
-                string keyid = Encoding.ASCII.GetString(Ckaid) + ar;
-                // keyName is one byte longer than keyid, so the ASCII id ends in a zero byte. For
+                string keyid = Encoding.ASCII.GetString(Ckaid) + ckaidSuffix;
+                // ckaidValue is one byte longer than keyid, so the ASCII id ends in a zero byte. For
                 // 18 tick digits and the suffix that is 20 bytes, and this exact byte sequence is
                 // the CKA_ID shared by the private key, public key and certificate.
-                byte[] keyName = new byte[keyid.Length + 1];
-                Array.Clear(keyName, 0, keyName.Length);
+                byte[] ckaidValue = new byte[keyid.Length + 1];
+                Array.Clear(ckaidValue, 0, ckaidValue.Length);
                 // copy data
-                System.Array.Copy(System.Text.Encoding.ASCII.GetBytes(keyid), keyName, keyid.Length);
+                Array.Copy(Encoding.ASCII.GetBytes(keyid), ckaidValue, keyid.Length);
 
 
 
@@ -120,7 +120,7 @@ namespace IxbeVik
                     }
                     else if (objAttr.Type == (ulong)CKA.CKA_ID)//identifier
                     {
-                        privateKeyObjectAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(factory.Create(CKA.CKA_ID, keyName), classAttr);
+                        privateKeyObjectAttributes[i] = new Tuple<IObjectAttribute, ClassAttribute>(factory.Create(CKA.CKA_ID, ckaidValue), classAttr);
                     }
                     else if (objAttr.Type == (ulong)CKA.CKA_KEY_TYPE)
                     {
@@ -237,9 +237,9 @@ namespace IxbeVik
                         }
                         else if (objAttr.Type == (ulong)CKA.CKA_ID)//identifier
                         {
-                            // The same keyName as the private key, so the two objects pair by
+                            // The same ckaidValue as the private key, so the two objects pair by
                             // CKA_ID.
-                            publicKeyObjectAttributes[j] = new Tuple<IObjectAttribute, ClassAttribute>(factory.Create(CKA.CKA_ID, keyName), classAttr);
+                            publicKeyObjectAttributes[j] = new Tuple<IObjectAttribute, ClassAttribute>(factory.Create(CKA.CKA_ID, ckaidValue), classAttr);
 
 
                         }
@@ -293,9 +293,9 @@ namespace IxbeVik
                 }
 
 
-                // The certificate template is built with keyName so that it links to the imported
+                // The certificate template is built with ckaidValue so that it links to the imported
                 // key pair.
-                List<Tuple<IObjectAttribute, ClassAttribute>> ObjectAttributes = _selectedSlot.ImportPfxCERSafeNet(pfxFileName, rawCertData, keyName);
+                List<Tuple<IObjectAttribute, ClassAttribute>> ObjectAttributes = _selectedSlot.ImportPfxCERSafeNet(pfxFileName, rawCertData, ckaidValue);
 
                 if (_selectedSlot == null)
                     outputstring += "Slot not loaded.\r\n";
