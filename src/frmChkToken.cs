@@ -112,10 +112,10 @@ namespace IxbeVik
 
             // This reflects the bitness of the operating system, not of this process, and picks
             // which path table is used.
-            Boolean bOSBits = System.Environment.Is64BitOperatingSystem;
+            Boolean is64BitOS = System.Environment.Is64BitOperatingSystem;
             try
             {
-                if (bOSBits)  //64 Bit Machine
+                if (is64BitOS)  //64 Bit Machine
                 {
                     if (rdoProx.Checked)
                     {

@@ -283,11 +283,11 @@ namespace IxbeVik
 
 			try
 			{
-				AppVersion Log = new AppVersion();
-				Log.App_version = AppVersion;
+				AppVersion versionRequest = new AppVersion();
+				versionRequest.App_version = AppVersion;
 
 				JavaScriptSerializer js = new JavaScriptSerializer();
-				string json = js.Serialize(Log);
+				string json = js.Serialize(versionRequest);
 
 				string response = ApiManager.Post(
 					APILoginURL,
